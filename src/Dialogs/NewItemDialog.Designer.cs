@@ -444,7 +444,7 @@ namespace Vectrix3D
             // 
             this.picOut.Location = new System.Drawing.Point(198, 140);
             this.picOut.Name = "picOut";
-            this.picOut.Size = new System.Drawing.Size(160, 100);
+            this.picOut.Size = new System.Drawing.Size(161, 101);
             this.picOut.TabIndex = 6;
             this.picOut.TabStop = false;
             // 

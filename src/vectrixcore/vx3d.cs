@@ -16,7 +16,7 @@ namespace Vectrix3D.VxLib {
 			TWOTHIRDS = 2.0f/3.0f;
 		#region core
 		private static byte blendByte(byte fromByte, byte toByte, float factor) {
-			return (byte)(fromByte + (byte)(factor*(toByte-fromByte)));
+			return (byte)(fromByte + factor*(toByte-fromByte));
 		}
 		public static byte blend3A(byte a1, byte a2, float a2w, byte a3, float a3w) {
 			return blendA(a1, blendA(a2, a3, a3w / (a2w + a3w)), a2w + a3w);
@@ -632,7 +632,7 @@ public abstract class SplineShape : MeshShape {
 	protected Vertex[][] ctrlMesh;
 	private QuadShape sourceQuad;
 	protected SplineShape(SplineShape sm) : base(sm) {
-		MeshShape.copy2dArray(sm.ctrlMesh, out ctrlMesh);
+		MeshShape.copy2dArray(sm.ctrlMesh, ref ctrlMesh);
 		sourceQuad = sm.sourceQuad;
 	}
 	public SplineShape(QuadShape sourceQuad) {

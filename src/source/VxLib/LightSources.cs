@@ -72,7 +72,7 @@ namespace Vectrix3D.VxLib.Light
             this.Position = position;
             this.properties["label"].Value = "PointLight";
             this.properties["material"].Value = new Material(Color.LightYellow);
-            this.properties["shading"].Value = Vectrix3D.UI.PxRenderer.ShadingType.Wireframe;
+            this.properties["shading"].Value = Vectrix3D.VxLib.PxRenderer.ShadingType.Wireframe;
 
             append(new Capsule(4, 2, 5f));
             base.translate(Matrixf4d.translationTo(position));

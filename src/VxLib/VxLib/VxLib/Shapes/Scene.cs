@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing.Design;
 
-using Vectrix3D.Rendering;
 using Vectrix3D.VxLib.Light;
 using System.Drawing;
 
