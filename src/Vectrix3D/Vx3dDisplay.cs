@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
@@ -110,11 +111,22 @@ namespace Vectrix3D
 			render();
 		}
 
-		private void grid_PropertyValueChanged(object s, PropertyValueChangedEventArgs e)
+		private void grid_PropertyValueChanged(object sender, EventArgs e)
 		{
 			Text = "Vectrix3D - " + scene.Title;
 			refreshLabels(treeScene.Nodes);
 			render();
+		}
+
+		private void bag_Refreshed(RefreshEventArgs e)
+		{
+			grid_PropertyValueChanged(null, null);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			TypeDescriptor.Refreshed -= new RefreshEventHandler(this.bag_Refreshed);
+			base.Dispose(disposing);
 		}
 		#endregion
 
@@ -329,6 +341,8 @@ namespace Vectrix3D
 			this.grid.Location = new Point(406, 178);
 			this.grid.Size = new Size(260, 261);
 			this.grid.PropertyValueChanged += new PropertyValueChangedEventHandler(this.grid_PropertyValueChanged);
+			// an options bag announces its changes this way (Mono's grid raises no event for a new image)
+			TypeDescriptor.Refreshed += new RefreshEventHandler(this.bag_Refreshed);
 			// 
 			// Vx3dDisplay
 			// 

@@ -211,7 +211,7 @@ namespace Vectrix3D.VxLib {
 					throw e;
 				}
 				Bitmap temp = new Bitmap(i),
-					ret = temp.Clone(new Rectangle(0, 0, temp.Width, temp.Height), PixelFormat.Format24bppRgb);
+					ret = copy24(temp);
 				i.Dispose();
 				temp.Dispose();
 				reg.Add(filename, ret);
@@ -222,7 +222,7 @@ namespace Vectrix3D.VxLib {
 
 		public static Bitmap register(Image img) {
 			Bitmap temp = new Bitmap(img),
-				ret = temp.Clone(new Rectangle(0, 0, temp.Width, temp.Height), PixelFormat.Format24bppRgb);
+				ret = copy24(temp);
 			img.Dispose();
 			temp.Dispose();
 			reg.Add("key"+ ++count, ret);
@@ -231,6 +231,13 @@ namespace Vectrix3D.VxLib {
 
 		public static void Dispose() {
 			foreach(KeyValuePair<string, Bitmap> kvp in reg) kvp.Value.Dispose();
+		}
+
+		// a 24-bit copy; libgdiplus's Clone keeps the source's pixel format
+		private static Bitmap copy24(Bitmap src) {
+			Bitmap ret = new Bitmap(src.Width, src.Height, PixelFormat.Format24bppRgb);
+			using(Graphics gfx = Graphics.FromImage(ret)) gfx.DrawImage(src, 0, 0, src.Width, src.Height);
+			return ret;
 		}
 	}
 

@@ -263,7 +263,8 @@ namespace Vectrix3D.VxLib
             public override void SetValue(object component, object value)
             {
                 bag.setter(new PropertyEventArgs(entry, value));
-                OnValueChanged(component, EventArgs.Empty);
+                // a setter may change what the bag shows, such as which entries are read-only
+                TypeDescriptor.Refresh(component);
             }
         }
         #endregion
