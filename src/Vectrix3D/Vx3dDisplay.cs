@@ -37,8 +37,8 @@ namespace Vectrix3D
 			InitializeComponent();
 
 			scene = new Hello3dWorld();
-			// the camera's viewspace is 398 x 323, centred; the shaders' lines reach a pixel beyond it
-			display = new Bitmap(402, 327, PixelFormat.Format24bppRgb);
+			// the camera's viewspace is 398 x 323, centred; the shaders' lines reach two pixels beyond it
+			display = new Bitmap(404, 330, PixelFormat.Format24bppRgb);
 			quickMap = new QuickMap24(ref display);
 			pxRenderer = new PxRenderer(quickMap, txtLog);
 			wfRenderer = new WfRenderer(quickMap);
@@ -65,12 +65,14 @@ namespace Vectrix3D
 		private void updateTree()
 		{
 			Text = "Vectrix3D - " + scene.Title;
+			// Mono's tree selects its first node by itself while it is rebuilt
+			Shape selected = scene.SelectedItem;
 			treeScene.BeginUpdate();
 			treeScene.Nodes.Clear();
 			treeScene.Nodes.Add(createNode(scene));
 			treeScene.ExpandAll();
 			treeScene.EndUpdate();
-			treeScene.SelectedNode = findNode(treeScene.Nodes, scene.SelectedItem) ?? treeScene.Nodes[0];
+			treeScene.SelectedNode = findNode(treeScene.Nodes, selected) ?? treeScene.Nodes[0];
 		}
 
 		private TreeNode createNode(Shape shape)
@@ -316,29 +318,29 @@ namespace Vectrix3D
 			// 
 			this.picDisplay.Location = new Point(0, 24);
 			// a pixel larger than the image: libgdiplus leaves a 24-bit image undrawn in a box of its size
-			this.picDisplay.Size = new Size(403, 328);
+			this.picDisplay.Size = new Size(405, 331);
 			this.picDisplay.MouseDown += new MouseEventHandler(this.picDisplay_MouseDown);
 			this.picDisplay.MouseMove += new MouseEventHandler(this.picDisplay_MouseMove);
 			this.picDisplay.MouseUp += new MouseEventHandler(this.picDisplay_MouseUp);
 			// 
 			// txtLog
 			// 
-			this.txtLog.Location = new Point(0, 355);
-			this.txtLog.Size = new Size(402, 84);
+			this.txtLog.Location = new Point(0, 357);
+			this.txtLog.Size = new Size(405, 82);
 			this.txtLog.Multiline = true;
 			this.txtLog.ReadOnly = true;
 			this.txtLog.ScrollBars = ScrollBars.Vertical;
 			// 
 			// treeScene
 			// 
-			this.treeScene.Location = new Point(406, 24);
+			this.treeScene.Location = new Point(409, 24);
 			this.treeScene.Size = new Size(260, 150);
 			this.treeScene.HideSelection = false;
 			this.treeScene.AfterSelect += new TreeViewEventHandler(this.treeScene_AfterSelect);
 			// 
 			// grid
 			// 
-			this.grid.Location = new Point(406, 178);
+			this.grid.Location = new Point(409, 178);
 			this.grid.Size = new Size(260, 261);
 			this.grid.PropertyValueChanged += new PropertyValueChangedEventHandler(this.grid_PropertyValueChanged);
 			// an options bag announces its changes this way (Mono's grid raises no event for a new image)
@@ -346,7 +348,7 @@ namespace Vectrix3D
 			// 
 			// Vx3dDisplay
 			// 
-			this.ClientSize = new Size(666, 439);
+			this.ClientSize = new Size(669, 439);
 			this.Controls.Add(this.picDisplay);
 			this.Controls.Add(this.txtLog);
 			this.Controls.Add(this.treeScene);
