@@ -19,7 +19,7 @@ namespace Vectrix3D
 		internal Bitmap display;
 		private QuickMap24 quickMap;
 		internal PxRenderer pxRenderer;
-		internal WfRenderer wfRenderer;
+		private WfRenderer wfRenderer;
 		private Renderer renderer;
 		private Tracker3d tracker;
 		private NewItemDialog newItemDialog;
@@ -51,7 +51,7 @@ namespace Vectrix3D
 		}
 
 
-		internal void render()
+		private void render()
 		{
 			txtLog.Clear();
 			scene.track();
