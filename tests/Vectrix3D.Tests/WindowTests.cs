@@ -262,6 +262,22 @@ namespace Vectrix3D.Tests
             }
         }
 
+        [Fact]
+        public void EachWireframeFrameStartsFromTheBlackBackground()
+        {
+            using (Vx3dDisplay window = open())
+            {
+                click(window, "Renderer", "Wireframe renderer");
+                drag(window, MouseButtons.Left, 100, 100, 300, 200);
+
+                Bitmap fresh = new Bitmap(404, 330, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                new WfRenderer(new VxLib.Bitmapping.QuickMap24(ref fresh)).renderScene(window.scene);
+                for (int x = 0; x < fresh.Width; x++)
+                    for (int y = 0; y < fresh.Height; y++)
+                        Assert.Equal(fresh.GetPixel(x, y), window.display.GetPixel(x, y));
+            }
+        }
+
         /// <summary>Pixels of the colour's hue family: yellow exactly, blue as the scene's shaded blue.</summary>
         internal static int count(Bitmap bmp, Color colour)
         {

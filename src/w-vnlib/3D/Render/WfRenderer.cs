@@ -13,7 +13,9 @@ namespace Vectrix3D.VxLib {
 
         public override void renderScene(Scene scene)
         {
-            quickMap.Graphics.Clear(scene.BackgroundColorC);
+            // libgdiplus's Clear to black leaves a bitmap that was written through lockBits as it was
+            using (Brush background = new SolidBrush(scene.BackgroundColorC))
+                quickMap.Graphics.FillRectangle(background, 0, 0, quickMap.InnerBitmap.Width, quickMap.InnerBitmap.Height);
             quickMap.lockBits();
 
             scene.preRender();
