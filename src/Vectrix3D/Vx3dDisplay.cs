@@ -108,9 +108,26 @@ namespace Vectrix3D
 
 		private void treeScene_AfterSelect(object sender, TreeViewEventArgs e)
 		{
+			watchGrid(false);
 			scene.SelectedItem = (Shape)e.Node.Tag;
 			grid.SelectedObject = scene.SelectedItem;
+			watchGrid(true);
 			render();
+		}
+
+		/// <summary>
+		/// Hears every value the grid sets on the selected item: Mono's grid raises PropertyValueChanged
+		/// only when the value it reads back equals the one it set, a property descriptor on every set.
+		/// </summary>
+		private void watchGrid(bool on)
+		{
+			if (grid.SelectedObject == null)
+				return;
+			foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(grid.SelectedObject))
+				if (on)
+					property.AddValueChanged(grid.SelectedObject, grid_PropertyValueChanged);
+				else
+					property.RemoveValueChanged(grid.SelectedObject, grid_PropertyValueChanged);
 		}
 
 		private void grid_PropertyValueChanged(object sender, EventArgs e)
@@ -128,6 +145,7 @@ namespace Vectrix3D
 		protected override void Dispose(bool disposing)
 		{
 			TypeDescriptor.Refreshed -= new RefreshEventHandler(this.bag_Refreshed);
+			watchGrid(false);
 			base.Dispose(disposing);
 		}
 		#endregion
@@ -342,7 +360,6 @@ namespace Vectrix3D
 			// 
 			this.grid.Location = new Point(409, 178);
 			this.grid.Size = new Size(260, 261);
-			this.grid.PropertyValueChanged += new PropertyValueChangedEventHandler(this.grid_PropertyValueChanged);
 			// an options bag announces its changes this way (Mono's grid raises no event for a new image)
 			TypeDescriptor.Refreshed += new RefreshEventHandler(this.bag_Refreshed);
 			// 

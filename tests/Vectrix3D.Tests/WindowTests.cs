@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Vectrix3D.VxLib;
+using Vectrix3D.VxLib.Light;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -192,6 +193,43 @@ namespace Vectrix3D.Tests
                 image.SetValue(window.scene.SelectedItem.DiffuseMapOptions, Draw.checker(Color.Yellow, Color.Yellow));
                 Assert.Equal(Color.Yellow.ToArgb(), centre(window).ToArgb());
                 Assert.NotEqual(before, centre(window));
+            }
+        }
+
+        /// <summary>Sets a row of the window's grid the way the grid's edit box does, with the typed text.</summary>
+        private static void type(Vx3dDisplay window, string label, string text)
+        {
+            GridItem item = window.grid.SelectedGridItem;
+            while (item.Parent != null)
+                item = item.Parent;
+            item = rows(item).First(i => i.Label == label);
+            item.GetType().GetMethod("SetValue", new[] { typeof(object), typeof(string).MakeByRefType() })
+                .Invoke(item, new object[] { text, null });
+        }
+
+        private static System.Collections.Generic.IEnumerable<GridItem> rows(GridItem item)
+        {
+            return new[] { item }.Concat(item.GridItems.Cast<GridItem>().SelectMany(rows));
+        }
+
+        [Fact]
+        public void AValueTypedIntoTheGridIsDrawnAtOnceEvenWhenItReadsBackOtherwise()
+        {
+            using (Vx3dDisplay window = open())
+            {
+                window.treeScene.SelectedNode = window.treeScene.Nodes[0].Nodes[2];
+                PhongLight light = (PhongLight)window.grid.SelectedObject;
+                Color lit = centre(window);
+                type(window, "Intensity", "20");
+                Assert.NotEqual(20f, light.DecIntensity);
+                Assert.True(centre(window).B < lit.B / 2, centre(window) + " " + lit);
+
+                type(window, "Intensity", "100");
+                type(window, "Half-life distance", "100");
+                Color decayed = centre(window);
+                type(window, "Half-life distance", "-5");
+                Assert.Equal(float.PositiveInfinity, light.HalfLifeDistance);
+                Assert.True(centre(window).B > decayed.B, centre(window) + " " + decayed);
             }
         }
 
