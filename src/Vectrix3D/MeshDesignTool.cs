@@ -145,7 +145,7 @@ namespace Vectrix3D
 		private void cmbSubset_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			md.SelectionType = (MeshDesigner.SelectType)cmbSubset.SelectedIndex;
-			updateSlider();
+			resetSlider();
 
 			yieldRender();
 		}

@@ -181,7 +181,7 @@ namespace Vectrix3D.VxLib {
 		/// <summary>Find the maximum X, Y, Z values any vertex of this shape has, ignoring its transform</summary>
 		/// <returns>A point with the maximum X, Y, Z of any vertex of this shape, without transform.</returns><remarks>Use x, y, z fields of the return value to get individual dimension values.</remarks>
 		public Pointf4d getConvexMax () {
-			float maxX = 0f, maxY = 0f, maxZ = 0f;
+			float maxX = float.NegativeInfinity, maxY = float.NegativeInfinity, maxZ = float.NegativeInfinity;
 			foreach (Pointf4d v in CoreVertices) {
 				maxX = Mathf.Max (maxX, v.x);
 				maxY = Mathf.Max (maxY, v.y);
@@ -192,7 +192,7 @@ namespace Vectrix3D.VxLib {
 		/// <summary>Find the minimum X, Y, Z values any vertex of this shape has, ignoring its transform.</summary>
 		/// <returns>A point with the minimum X, Y, Z of any vertex of this shape, without transform.</returns><remarks>Use x, y, z fields of the return value to get individual dimension values.</remarks>
 		public Pointf4d getConvexMin () {
-			float minX = 0f, minY = 0f, minZ = 0f;
+			float minX = float.PositiveInfinity, minY = float.PositiveInfinity, minZ = float.PositiveInfinity;
 			foreach (Pointf4d v in CoreVertices) {
 				minX = Mathf.Min (minX, v.x);
 				minY = Mathf.Min (minY, v.y);

@@ -153,7 +153,8 @@ namespace Vectrix3D
 
         private void actionZoom(MouseEventArgs args)
         {
-            scene.camera.zoomRelTarget((float)args.Y / (float)dy);
+            if (args.Y != 0 && dy != 0)
+                scene.camera.zoomRelTarget((float)args.Y / (float)dy);
         }
 
         private void actionLookAtXZ(MouseEventArgs args)
@@ -165,7 +166,8 @@ namespace Vectrix3D
 
         private void actionLookAtY(MouseEventArgs args)
         {
-            scene.camera.zoomRelPosition((float)args.Y / (float)dy);
+            if (args.Y != 0 && dy != 0)
+                scene.camera.zoomRelPosition((float)args.Y / (float)dy);
         }
 
         private void actionTranslateXZ(MouseEventArgs args)
@@ -182,12 +184,14 @@ namespace Vectrix3D
 
         private void actionScaleXZ(MouseEventArgs args)
         {
-            scene.SelectedItem.scale(Matrixf4d.scaling((float)args.X / dx, 1, (float)args.Y / dy));
+            if (args.X != 0 && args.Y != 0 && dx != 0 && dy != 0)
+                scene.SelectedItem.scale(Matrixf4d.scaling((float)args.X / dx, 1, (float)args.Y / dy));
         }
 
         private void actionScaleY(MouseEventArgs args)
         {
-            scene.SelectedItem.scale(Matrixf4d.scaling(1, (float)dy / args.Y, 1));
+            if (args.Y != 0 && dy != 0)
+                scene.SelectedItem.scale(Matrixf4d.scaling(1, (float)dy / args.Y, 1));
         }
 
         private void actionRotateXY(MouseEventArgs args)

@@ -122,21 +122,21 @@ namespace Vectrix3D.VxLib
                     {
                         ListC<Vertex> vertices = TargetShape.CoreVertices;
                         int i = vertices.IndexOf(hIv) - steps;
-                        hIv = vertices[(i < 0 ? vertices.Count + i : i % vertices.Count)];
+                        hIv = vertices[(i % vertices.Count + vertices.Count) % vertices.Count];
                         break;
                     }
                 case SelectType.Face:
                     {
                         ListC<Triangle> triangles = TargetShape.CoreTriangles;
                         int i = triangles.IndexOf(hIt) - steps;
-                        hIt = triangles[(i < 0 ? triangles.Count + i : i % triangles.Count)];
+                        hIt = triangles[(i % triangles.Count + triangles.Count) % triangles.Count];
                         break;
                     }
                 case SelectType.VertexFamily:
                     {
                         ListC<Vertex> vertices = TargetShape.CoreVertices;
                         int i = vertices.IndexOf(hIv) - steps;
-                        hIv = vertices[(i < 0 ? vertices.Count + i : i % vertices.Count)];
+                        hIv = vertices[(i % vertices.Count + vertices.Count) % vertices.Count];
                         break;
                     }
             }
@@ -171,6 +171,8 @@ namespace Vectrix3D.VxLib
         }
         public void toggleSelection()
         {
+            if (!valid)
+                return;
             switch (SelectionType)
             {
                 case SelectType.Vertex:

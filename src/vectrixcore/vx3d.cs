@@ -231,6 +231,7 @@ namespace Vectrix3D.VxLib {
 
 		public static void Dispose() {
 			foreach(KeyValuePair<string, Bitmap> kvp in reg) kvp.Value.Dispose();
+			reg.Clear();
 		}
 
 		// a 24-bit copy; libgdiplus's Clone keeps the source's pixel format
@@ -528,13 +529,13 @@ public class CubeMap : IMap, ICloneable, IDisposable {
 			xAbs = Mathf.Abs(r.x),
 			yAbs = Mathf.Abs(r.y),
 			zAbs = Mathf.Abs(r.z);
-		if(xAbs > yAbs && xAbs > zAbs) {
+		if(xAbs >= yAbs && xAbs >= zAbs) {
 			if(r.x > 0) {
 				return readSide((int)RIGHT,	sign[X, POS, U]*r.z, sign[X, POS, V]*r.y, r.x);
 			} else { // r.x <= 0
 				return readSide((int)LEFT,	sign[X, NEG, U]*r.z, sign[X, NEG, V]*r.y, xAbs);
 			}
-		} else if(yAbs > xAbs && yAbs > zAbs) {
+		} else if(yAbs >= xAbs && yAbs >= zAbs) {
 			if(r.y > 0) {
 				return readSide((int)UP,	sign[Y, POS, U]*r.x, sign[Y, POS, V]*r.z, r.y);
 			} else { //r.y <= 0
@@ -613,7 +614,11 @@ public abstract class SymbolAssembler {
 		Graphics gfx = Graphics.FromImage(ret);
 		for(int i=0; i<text.Length; i++) {
 			int j = symbolStr.IndexOf(text[i]);
-			if(j == -1) throw new Exception("SymbolAssembler: Provided symbol unavailable");
+			if(j == -1) {
+				gfx.Dispose();
+				ret.Dispose();
+				throw new Exception("SymbolAssembler: Provided symbol unavailable");
+			}
 			int x = (j%strd)*imgWidth+j%strd,
 				y = (j/strd)*imgHeight+j/strd;
 			RectangleF sourceRect = new RectangleF(x+1, y+1, imgWidth, imgHeight);
@@ -640,7 +645,7 @@ public abstract class SplineShape : MeshShape {
 	private QuadShape sourceQuad;
 	protected SplineShape(SplineShape sm) : base(sm) {
 		MeshShape.copy2dArray(sm.ctrlMesh, ref ctrlMesh);
-		sourceQuad = sm.sourceQuad;
+		sourceQuad = (QuadShape)sm.sourceQuad.clone();
 	}
 	public SplineShape(QuadShape sourceQuad) {
 		this.sourceQuad = sourceQuad;

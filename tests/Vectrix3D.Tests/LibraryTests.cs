@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using Vectrix3D.VxLib;
+using Vectrix3D.VxLib.Bitmapping;
 using Xunit;
 
 namespace Vectrix3D.Tests
@@ -61,6 +62,32 @@ namespace Vectrix3D.Tests
             Assert.Equal(Color.Blue.ToArgb(), map.GetPixel(5, 0).ToArgb());
             Assert.Same(map, MapRegistry.register(file));
             Assert.Equal(PixelFormat.Format24bppRgb, MapRegistry.register(Draw.checker(Color.Red, Color.Blue)).PixelFormat);
+        }
+
+        [Fact]
+        public void AQuickMapsCloneCopiesTheBitmapAndDisposeFreesOnlyWhatTheMapOwns()
+        {
+            Bitmap bmp = new Bitmap(4, 4, PixelFormat.Format24bppRgb);
+            QuickMap24 map = new QuickMap24(ref bmp);
+            QuickMap24 copy = map.clone();
+            copy.lockBits();
+            copy.setPixelU(1, 1, ARGB.fromColor(Color.Red));
+            copy.unlockBits();
+            Assert.Equal(Color.Red.ToArgb(), copy.InnerBitmap.GetPixel(1, 1).ToArgb());
+            Assert.Equal(Color.Black.ToArgb(), bmp.GetPixel(1, 1).ToArgb());
+            copy.Dispose();
+            map.Dispose();
+            Assert.Equal(4, bmp.Width);
+
+            QuickMap8 grey = new QuickMap8(4, 4);
+            QuickMap8 grey2 = grey.clone();
+            grey2.InnerBitmap.SetPixel(2, 2, Color.White);
+            Assert.Equal(Color.Black.ToArgb(), grey.InnerBitmap.GetPixel(2, 2).ToArgb());
+            grey2.Dispose();
+            Bitmap own = grey.InnerBitmap;
+            Assert.Equal(4, own.Width);
+            grey.Dispose();
+            Assert.Throws<ArgumentException>(() => own.Width);
         }
 
         [Fact]

@@ -77,6 +77,19 @@ namespace Vectrix3D.Tests
             Assert.False(TypeDescriptor.GetProperties(shape.CubeMapOptions)["cubemap_filtering"].IsReadOnly);
             Assert.Same(images[2], get(sides, "cubemap_ypos"));
             Assert.Equal(Color.White.ToArgb(), images[2].GetPixel(15, 0).ToArgb());
+
+            // a reflection halfway between the right and the upper side reads one of them
+            uint[] colours = new uint[6];
+            Bitmap[] solid = new Bitmap[6];
+            for (int i = 0; i < 6; i++)
+            {
+                colours[i] = ARGB.fromColor(Color.FromArgb(40 * i, 100, 0));
+                solid[i] = MapRegistry.register(Draw.checker(ARGB.toColor(colours[i]), ARGB.toColor(colours[i])));
+            }
+            CubeMap cube = new CubeMap(solid);
+            cube.beginRead();
+            Assert.Contains(cube.read(new Vectorf4d(1, 1, 0)), new[] { colours[0], colours[2] });
+            cube.endRead();
         }
 
         [Fact]

@@ -39,6 +39,14 @@ namespace Vectrix3D.Tests
             light.DecIntensity = 0;
             Assert.Equal(0, Draw.centre(scene).B);
             Assert.Equal(0f, light.DecIntensity);
+
+            // the highlight decays over the same half-life
+            PhongLight lamp = new PhongLight(new Pointf4d(0, 0, 1000), ARGB.fromColor(Color.White));
+            Material shiny = new Material(Color.Black, Color.Black, Color.White, 1);
+            Vectorf4d up = new Vectorf4d(0, 0, 1);
+            Assert.True(ARGB.getRed(lamp.illuminate(shiny, up, up, Pointf4d.Origo())) > 200);
+            lamp.HalfLifeDistance = 10;
+            Assert.True(ARGB.getRed(lamp.illuminate(shiny, up, up, Pointf4d.Origo())) < 10);
         }
 
         [Fact]
@@ -59,7 +67,8 @@ namespace Vectrix3D.Tests
         {
             Hello3dWorld scene = new Hello3dWorld();
             scene.clearScene();
-            BezierPatchShape patch = (BezierPatchShape)new BezierPatchShape(150, 10).clone();
+            BezierPatchShape original = new BezierPatchShape(150, 10);
+            BezierPatchShape patch = (BezierPatchShape)original.clone();
             scene.Items.addItem(patch);
             MeshDesigner designer = scene.MeshDesignTool;
             designer.TargetShape = patch;
@@ -75,6 +84,9 @@ namespace Vectrix3D.Tests
 
             Assert.Equal(14.0625f, patch.Vertices[60].z, 3);
             Assert.Equal(0f, patch.Vertices[0].z, 3);
+
+            // the patch it was cloned from keeps its own control points
+            Assert.Equal(0f, original.ControlQuad.Vertices[5].z);
         }
     }
 }

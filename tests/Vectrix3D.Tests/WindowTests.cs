@@ -121,6 +121,16 @@ namespace Vectrix3D.Tests
                 AlignShape aligner = (AlignShape)scene.Cast<Shape>().First(s => s is AlignShape);
                 Assert.Equal(offset.y, aligner[1].Vertices[0].y);
 
+                // the box hugs a shape whose points all lie away from the origin
+                Shape quad = new QuadShape(150, 1, 1).applyTransform(Matrixf4d.translation(-300, 200, 0));
+                scene.Items.addItem(quad);
+                scene.SelectedItem = quad;
+                scene.preRender();
+                OBBShape box = (OBBShape)scene.Cast<Shape>().First(s => s is OBBShape);
+                Assert.True(box.Vertices.All(v => v.x < -200 && v.y > 100), "the box reaches back to the origin");
+                scene.Items.removeItem(quad);
+                scene.SelectedItem = ear;
+
                 // the tree leaves out what is not meant to be seen in it
                 Assert.Equal(new[] { "Camera", "SceneItems", "PointLight" },
                     window.treeScene.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
@@ -170,6 +180,10 @@ namespace Vectrix3D.Tests
                     Assert.True(find<Button>(dialog, "btnOk").Enabled, entry.Text);
                     Assert.Equal(entry.Text == "Empty container", dialog.Shape.polyCount(true) == 0);
                 }
+
+                // the rigid cone's cap closes its base instead of cutting through its middle
+                tree.SelectedNode = entries.First(e => e.Text == "Rigid Cone");
+                Assert.True(dialog.Shape.Vertices.All(v => Math.Sqrt(v.x * v.x + v.z * v.z) <= (75 - v.y) / 1.5f + 0.01f));
 
                 tree.SelectedNode = entries[0]; // Quad, 1 x 1
                 Assert.Equal(2, dialog.Shape.polyCount(true));
@@ -366,6 +380,12 @@ namespace Vectrix3D.Tests
                 Assert.Equal("4/245 selected.", find<Label>(tool, "lblSelectedRange").Text);
                 find<Button>(tool, "btnDeselectAll").PerformClick();
                 Assert.Empty(md.getSelectedPoints());
+
+                // Mickey has more faces than vertices: the slider reaches the faces past the last vertex
+                for (int i = 0; i < 20; i++)
+                    find<Button>(tool, "btnFastRight").PerformClick();
+                Assert.Equal(200, find<TrackBar>(tool, "trcIterate").Value);
+                Assert.True(200 > mickey.CoreVertices.Count);
 
                 tool.Close();
                 Assert.False(md.IsActive);

@@ -12,13 +12,15 @@ namespace Vectrix3D.VxLib.Bitmapping
         private Graphics graphics;
         private byte* scan0 = null;
         private byte* b;
+        private bool ownsBmp = false;
         public unsafe QuickMap24(ref Bitmap bmp)
         {
             initiate(bmp);
         }
         public unsafe QuickMap24(QuickMap24 qmp)
         {
-            initiate(qmp.InnerBitmap);
+            initiate((Bitmap)qmp.InnerBitmap.Clone());
+            ownsBmp = true;
         }
         private void initiate(Bitmap sourceBmp)
         {
@@ -235,6 +237,7 @@ namespace Vectrix3D.VxLib.Bitmapping
             if (disposing)
             {
                 graphics.Dispose();
+                if (ownsBmp) bmp.Dispose();
             }
         }
     }

@@ -10,9 +10,11 @@ namespace Vectrix3D.VxLib.Bitmapping
         private BitmapData bmpData;
         private Graphics graphics;
         private byte* scan0 = null;
+        private bool ownsBmp = false;
         public unsafe QuickMap8(int width, int height)
         {
             initiate(new Bitmap(width,height,PixelFormat.Format24bppRgb));
+            ownsBmp = true;
         }
         public unsafe QuickMap8(ref Bitmap bmp)
         {
@@ -20,7 +22,8 @@ namespace Vectrix3D.VxLib.Bitmapping
         }
         public unsafe QuickMap8(QuickMap8 qmp)
         {
-            initiate(qmp.InnerBitmap);
+            initiate((Bitmap)qmp.InnerBitmap.Clone());
+            ownsBmp = true;
         }
         private void initiate(Bitmap sourceBmp)
         {
@@ -68,6 +71,11 @@ namespace Vectrix3D.VxLib.Bitmapping
         protected virtual void Dispose(bool disposing)
         {
             unlockBits();
+            if (disposing)
+            {
+                graphics.Dispose();
+                if (ownsBmp) bmp.Dispose();
+            }
         }
     }
 }

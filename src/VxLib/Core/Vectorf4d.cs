@@ -205,7 +205,7 @@ namespace Vectrix3D.VxLib
         public override string ToString()
         {
             return
-                "Vectorf4d" + '(' + x + ':' + y + ':' + z + ':' + w;
+                "Vectorf4d" + '(' + x + ':' + y + ':' + z + ':' + w + ')';
         }
 
         // ITypedCloneable

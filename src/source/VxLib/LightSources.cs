@@ -70,6 +70,7 @@ namespace Vectrix3D.VxLib.Light
         public LightSource(Pointf4d position, uint lightCol)
         {
             this.Position = position;
+            this.lightCol = lightCol;
             this.properties["label"].Value = "PointLight";
             this.properties["material"].Value = new Material(Color.LightYellow);
             this.properties["shading"].Value = Vectrix3D.VxLib.PxRenderer.ShadingType.Wireframe;
@@ -302,7 +303,7 @@ namespace Vectrix3D.VxLib.Light
             }
             set
             {
-                diffuseComp.HalfLifeDistance = Utils.clampf(value, 0f, value);
+                diffuseComp.HalfLifeDistance = specularComp.HalfLifeDistance = Utils.clampf(value, 0f, value);
             }
         }
         #endregion

@@ -81,6 +81,7 @@ namespace Vectrix3D.VxLib
             color = v.color;
             texel = v.texel;
             normal = v.normal;
+            tangent = v.tangent;
         }
         
         /// <summary>

@@ -49,7 +49,7 @@ public class Plane{
 					vertices.Remove(v1);
 					vertices.Remove(v2);
 				}else if(d1 == 0 && d2 == 0){
-					if(isInFront(vs[(i+2)%3])) vertexList.Add(v1);
+					if(signedDist(vs[(i+2)%3]) == 0) vertexList.Add(v1);
 				}else if(d1 > 0 && d2 <= 0){
 					vertexList.Add(v1);
 					v3 = v2.cloneAdjustTo(v1, -d2/(d1 - d2));

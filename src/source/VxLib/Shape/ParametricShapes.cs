@@ -248,7 +248,7 @@ public sealed class RigidConeShape : CompositeShape{
 	public RigidConeShape(float radius, float height, int xRes, int yRes) : base(){
 		append(new ConeShape(radius, height, xRes, yRes));
 		CircleShape s = new CircleShape(radius, xRes, xRes);
-		append(s.applyTransform(Matrixf4d.identity().rotate(Const.HALF_PI, Vectorf4d.Right())));
+		append(s.applyTransform(Matrixf4d.identity().rotate(Const.HALF_PI, Vectorf4d.Right()).translate(0, -height/2, 0)));
 		properties["label"].Value = "RigidCone";
 	}
 

@@ -220,7 +220,7 @@ namespace Vectrix3D.VxLib
         public void clearScene()
         {
             sceneItems.clearItems();
-            selectedItem = this;
+            SelectedItem = this;
         }
 	}
 }
