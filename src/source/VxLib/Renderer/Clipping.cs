@@ -23,10 +23,6 @@ public class Plane{
 		return(Vectorf4d.dot(p - Pointf4d.Origo(), normal) - d); 
 	}
 
-	private bool isInFront(Pointf4d p){
-		return(signedDist(p) >= 0);
-	}
-
 	public ListC<Triangle> clipTriangles(ref ListC<Triangle> src, ref ListC<Vertex> vertices){
 		ListC<Vertex> vertexList = new ListC<Vertex>(4);
 		ListC<Triangle> newTriangles = new ListC<Triangle>(src.Count);
