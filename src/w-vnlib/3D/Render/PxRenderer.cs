@@ -240,7 +240,13 @@ namespace Vectrix3D.VxLib {
                 x[1] = t.v3.texel.x - t.v1.texel.x;
                 y[0] = t.v2.texel.y - t.v1.texel.y;
                 y[1] = t.v3.texel.y - t.v1.texel.y;
-                float temp = 1f / (x[0] * y[1] - x[1] * y[0]);
+                float det = x[0] * y[1] - x[1] * y[0];
+                if (det == 0) {
+                    // collinear texels give no texture direction: the two edges stand in for it
+                    x[0] = y[1] = det = 1;
+                    x[1] = y[0] = 0;
+                }
+                float temp = 1f / det;
                 Vectorf4d s = new Vectorf4d(
                     temp * (y[1] * QP[0].x - y[0] * QP[1].x),
                     temp * (y[1] * QP[0].y - y[0] * QP[1].y),
