@@ -27,7 +27,7 @@ namespace Vectrix3D
             InitializeComponent();
             
             scene = new Scene(new Camera(new Frustum(new Viewspace(
-                                        (float)1.6 * 100 - 2, (float)1 * 100 - 2, -1, -4000), -500), new Pointf4d(-500, 500, 1000), Pointf4d.Origo()));
+                                        160 - 2, 100 - 2, -1, -4000), -500), new Pointf4d(-500, 500, 1000), Pointf4d.Origo()));
             scene.BackgroundColorC = Color.FromName("Control");
             
             original = new Bitmap(160, 100, PixelFormat.Format24bppRgb);
@@ -81,14 +81,14 @@ namespace Vectrix3D
                 {
                     lblDefX.Text = defaultXRes[curIndex].ToString();
                     if (!rbtnCust.Checked)
-                        numCustX.Value = (decimal)defaultXRes[curIndex];
+                        numCustX.Value = defaultXRes[curIndex];
                 } else lblDefX.Text = "-";
 
                 if (yusef)
                 {
                     lblDefY.Text = defaultYRes[curIndex].ToString();
                     if (!rbtnCust.Checked)
-                        numCustY.Value = (decimal)defaultYRes[curIndex];
+                        numCustY.Value = defaultYRes[curIndex];
                 }
                 else lblDefY.Text = "-";
 

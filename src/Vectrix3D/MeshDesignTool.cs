@@ -45,7 +45,7 @@ namespace Vectrix3D
 			// curr state of boxes
 			Material m = (Material)shape.properties["material"].Value;
 			btnDiffuseCol.BackColor = Vectrix3D.VxLib.ARGB.toColor(m.Diffuse);
-			numAlpha.Value = (decimal)m.Alpha;
+			numAlpha.Value = m.Alpha;
 			cmbSubset.SelectedIndex = 0;
 
 			this.md.TargetShape = shape;

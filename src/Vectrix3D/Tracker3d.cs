@@ -154,7 +154,7 @@ namespace Vectrix3D
         private void actionZoom(MouseEventArgs args)
         {
             if (args.Y != 0 && dy != 0)
-                scene.camera.zoomRelTarget((float)args.Y / (float)dy);
+                scene.camera.zoomRelTarget((float)args.Y / dy);
         }
 
         private void actionLookAtXZ(MouseEventArgs args)
@@ -167,7 +167,7 @@ namespace Vectrix3D
         private void actionLookAtY(MouseEventArgs args)
         {
             if (args.Y != 0 && dy != 0)
-                scene.camera.zoomRelPosition((float)args.Y / (float)dy);
+                scene.camera.zoomRelPosition((float)args.Y / dy);
         }
 
         private void actionTranslateXZ(MouseEventArgs args)

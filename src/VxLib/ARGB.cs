@@ -37,7 +37,7 @@ namespace Vectrix3D.VxLib
 			uint uAlpha = (uint)alpha << ALPHASHIFT;
 			uint uRed = (uint)red << REDSHIFT;
 			uint uGreen = (uint)green << GREENSHIFT;
-			uint uBlue = (uint)blue;
+			uint uBlue = blue;
 			return uAlpha + uRed + uGreen + uBlue;
 		}
 

@@ -175,7 +175,7 @@ namespace Vectrix3D.VxLib
                         spty = Mathf.Truncate(felezo);
                         int ott, ett, akk, ikk, aak;
                         float arle1, arle2, arle3, arle4;
-                        arle1 = felezo - (float)spty;
+                        arle1 = felezo - spty;
                         ott = spty - 1; ett = spty + 1; akk = spty; ikk = aka; aak = ptx;
                         arle4 = 0.75F - Mathf.Abs((arle1 - 0.5F)) * 0.5F;
                         arle2 = Mathf.Max(0.5F - arle1 * 0.8F, 0f);
@@ -204,7 +204,7 @@ namespace Vectrix3D.VxLib
                         spty = Mathf.Truncate(felezo);
                         int ott, ett, akk, ikk, aak;
                         float arle1, arle2, arle3, arle4;
-                        arle1 = felezo - (float)spty;
+                        arle1 = felezo - spty;
                         ott = spty - 1; ett = spty + 1; akk = spty; ikk = aka; aak = ptx;
                         arle4 = 0.75F - Mathf.Abs((arle1 - 0.5F)) * 0.5F;
                         arle2 = Mathf.Max(0.5F - arle1 * 0.8F, 0f);

@@ -8,7 +8,7 @@ namespace Vectrix3D.VxLib
 	/// </summary>
 	class Capsule : Primitive
 	{
-		protected Capsule(Capsule capsule) : base((Primitive)capsule) { }
+		protected Capsule(Capsule capsule) : base(capsule) { }
 		public Capsule(int xRes, int yRes, float radius) : base(xRes, yRes) { transform(radius); }
 		public Capsule(int xRes, int yRes, float radius, Primitive.SeamType seamType) : base(xRes, yRes, seamType) 
 		{

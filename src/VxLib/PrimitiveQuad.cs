@@ -6,7 +6,7 @@ namespace Vectrix3D.VxLib
 	/// </summary>
 	class Quad : Primitive
 	{
-		protected Quad(Quad quad) : base((Primitive)quad) { }
+		protected Quad(Quad quad) : base(quad) { }
 		public Quad(int xRes, int yRes, float side) : base(xRes, yRes)
 		{
 			applyTransform(Matrixf4d.scaling(side, side, 1f).translate(-side / 2f, -side / 2f, 0f));

@@ -81,7 +81,7 @@ namespace Vectrix3D.VxLib {
                 pcv,
                 light,
                 scene.camera.Frustum,
-                new ShapePropertyBag((EditProperty)null, (EditProperty)null));
+                new ShapePropertyBag(null, null));
 
             tmrBuff.start();
             zBuff.export(quickMap, false);

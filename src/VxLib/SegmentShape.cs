@@ -8,7 +8,7 @@ public class SegmentShape : Shape{
 		Segments.Add(new Segment(v1, v2));
 		properties["label"].Value = "Segment";
 	}
-	public SegmentShape(SegmentShape ss) : base((Shape)ss){
+	public SegmentShape(SegmentShape ss) : base(ss){
 	}
 	public override Shape clone() {
 		return new SegmentShape(this);

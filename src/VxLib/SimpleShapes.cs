@@ -22,7 +22,7 @@ public sealed class SimpleBox2dShape : CompositeShape{
 		Segments.Add(new Segment(v4, v1));
 		properties["label"].Value = "SimpleBox2d";
 	}
-	private SimpleBox2dShape(SimpleBox2dShape sb) : base((CompositeShape)sb){
+	private SimpleBox2dShape(SimpleBox2dShape sb) : base(sb){
 	}
 
 	public override Shape clone() {
@@ -69,7 +69,7 @@ public sealed class SimpleBox3dShape : CompositeShape{
 		Segments.Add(new Segment(v4, v8));
 		properties["label"].Value = "SimpleBox3d";
 	}
-	private SimpleBox3dShape(SimpleBox3dShape sb) : base((CompositeShape)sb){
+	private SimpleBox3dShape(SimpleBox3dShape sb) : base(sb){
 	}
 
 	public override Shape clone() {
@@ -84,14 +84,14 @@ public sealed class SimpleGridShape : CompositeShape{
 		}
 		properties["label"].Value = "SimpleGrid";
 	}
-	private SimpleGridShape(SimpleGridShape sg) : base((CompositeShape)sg){}
+	private SimpleGridShape(SimpleGridShape sg) : base(sg){}
 	public override Shape clone() {
 		return new SimpleGridShape(this);
 	}
 }
 
 public sealed class SimpleCubeShape : CompositeShape{
-	private SimpleCubeShape(SimpleCubeShape sc) : base((CompositeShape)sc){
+	private SimpleCubeShape(SimpleCubeShape sc) : base(sc){
 	}
 	public SimpleCubeShape(float side) : this(side, side, side){
 	}

@@ -56,9 +56,9 @@ namespace Vectrix3D.VxLib
 
         public Pointf4d getCentrePoint()
         {
-            return new Pointf4d((Pointf4d)v1 
-                  + (Pointf4d)v2
-                  + (Pointf4d)v3) / 3f;
+            return new Pointf4d(v1 
+                  + v2
+                  + v3) / 3f;
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ public class TriangleShape : Shape{
 		Triangles.Add(new Triangle(v1, v2, v3));
 		properties["label"].Value = "Triangle";
 	}
-	public TriangleShape(TriangleShape ts) : base((Shape)ts){
+	public TriangleShape(TriangleShape ts) : base(ts){
 	}
 
 	public override Shape clone() {

@@ -76,7 +76,7 @@ namespace Vectrix3D.VxLib
         /// de a textúrakoordinátákat sekélyen...
         /// </summary>
         /// <param name="v">masolt csucspont</param>
-        public Vertex(Vertex v) : base((Pointf4d)v)
+        public Vertex(Vertex v) : base(v)
         {
             color = v.color;
             texel = v.texel;
@@ -115,7 +115,7 @@ namespace Vectrix3D.VxLib
         /// <returns>az új, interpolált csúcspont</returns>
         public Vertex cloneAdjustTo(Vertex target, float factor)
         {            
-            Vertex nv = new Vertex((Pointf4d)this + factor * ((Pointf4d)target - (Pointf4d)this));
+            Vertex nv = new Vertex(this + factor * (target - this));
             nv.color = (color != target.color) ? Blend.blendARGB(color, target.color, factor) : color;
 
             if (hasTexel && target.hasTexel)

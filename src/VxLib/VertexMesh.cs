@@ -46,10 +46,10 @@ namespace Vectrix3D.VxLib
             mesh = new Vertex[xRes + 1, yRes + 1];
 
             this.xRes = xRes;
-            xResReciprocal = 1f / (float) xRes;
+            xResReciprocal = 1f / xRes;
 
             this.yRes = yRes;
-            yResReciprocal = 1f / (float) yRes;
+            yResReciprocal = 1f / yRes;
         }
 
         public VertexMesh(int xRes, int yRes, Primitive.ParamFuncDlg paramFunc)

@@ -42,7 +42,7 @@ public class VxMorph : CompositeShape{
 		foreach(Vertex v in target.Vertices){
 			i = target.Vertices.IndexOf(v);
 			origin = this.Vertices[i];
-			dirs.Add((Pointf4d)v - origin);
+			dirs.Add(v - origin);
 		}
 	}
 }

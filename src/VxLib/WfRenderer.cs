@@ -24,7 +24,7 @@ namespace Vectrix3D.VxLib {
                 scene.camera.ModelViewMx,
                 screenTransform * scene.camera.ProjectionMx,
                 scene.camera.Frustum,
-                new ShapePropertyBag((EditProperty)null, (EditProperty)null));
+                new ShapePropertyBag(null, null));
 
             quickMap.unlockBits();
         }

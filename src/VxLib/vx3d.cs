@@ -531,21 +531,21 @@ public class CubeMap : IMap, ICloneable, IDisposable {
 			zAbs = Mathf.Abs(r.z);
 		if(xAbs >= yAbs && xAbs >= zAbs) {
 			if(r.x > 0) {
-				return readSide((int)RIGHT,	sign[X, POS, U]*r.z, sign[X, POS, V]*r.y, r.x);
+				return readSide(RIGHT,	sign[X, POS, U]*r.z, sign[X, POS, V]*r.y, r.x);
 			} else { // r.x <= 0
-				return readSide((int)LEFT,	sign[X, NEG, U]*r.z, sign[X, NEG, V]*r.y, xAbs);
+				return readSide(LEFT,	sign[X, NEG, U]*r.z, sign[X, NEG, V]*r.y, xAbs);
 			}
 		} else if(yAbs >= xAbs && yAbs >= zAbs) {
 			if(r.y > 0) {
-				return readSide((int)UP,	sign[Y, POS, U]*r.x, sign[Y, POS, V]*r.z, r.y);
+				return readSide(UP,	sign[Y, POS, U]*r.x, sign[Y, POS, V]*r.z, r.y);
 			} else { //r.y <= 0
-				return readSide((int)DOWN,	sign[Y, NEG, U]*r.x, sign[Y, NEG, V]*r.z, yAbs);
+				return readSide(DOWN,	sign[Y, NEG, U]*r.x, sign[Y, NEG, V]*r.z, yAbs);
 			}
 		} else { // zAbs >= xAbs, yAbs
 			if(r.z > 0) {
-				return readSide((int)NEAR,	sign[Z, POS, U]*r.x, sign[Z, POS, V]*r.y, r.z);
+				return readSide(NEAR,	sign[Z, POS, U]*r.x, sign[Z, POS, V]*r.y, r.z);
 			} else { // r.z <= 0
-				return readSide((int)FAR,	sign[Z, NEG, U]*r.x, sign[Z, NEG, V]*r.y, zAbs);
+				return readSide(FAR,	sign[Z, NEG, U]*r.x, sign[Z, NEG, V]*r.y, zAbs);
 			}
 		}
 	}
@@ -720,7 +720,7 @@ public class BezierPatchShape : SplineShape {
 			mesh[j]= new Vertex[res+1];
 			// for each blended column, resolve second bezier blend accross all final values
 			for(int i=0; i <= res; i++) {
-				v = (float)i/(float)res;
+				v = (float)i/res;
 				Vertex cpt = new Vertex(bufmesh[0][j]*B1(v) + bufmesh[1][j]*B2(v) + bufmesh[2][j]*B3(v) + bufmesh[3][j]*B4(v));
 				cpt.texel = new Pointf2d(u, v);
 				mesh[j][i] = cpt;

@@ -99,7 +99,7 @@ namespace Vectrix3D.VxLib.Bitmapping
             int incx, end;
             if (absdx > absdy)
             {
-                yinc = (float)absdy / absdx * Mathf.Sign(dy);
+                yinc = absdy / absdx * Mathf.Sign(dy);
                 y = y1-yinc;
                 incx = Mathf.Signi(dx);
                 end = (int)x2+incx;
@@ -107,7 +107,7 @@ namespace Vectrix3D.VxLib.Bitmapping
             }
             else
             {
-                yinc = (float)absdx / absdy * Mathf.Sign(dx);
+                yinc = absdx / absdy * Mathf.Sign(dx);
                 y = x1-yinc;
                 incx = Mathf.Signi(dy);
                 end = (int)y2+incx;
@@ -121,9 +121,9 @@ namespace Vectrix3D.VxLib.Bitmapping
             int incx, end;
             if (absdx > absdy)
             {
-                yinc = (float)absdy / absdx * Mathf.Sign(dy);
+                yinc = absdy / absdx * Mathf.Sign(dy);
                 y = y1 - yinc;
-                fr = 1/(float)absdx;
+                fr = 1/absdx;
                 f = -fr;
                 incx = Mathf.Signi(dx);
                 end = (int)x2 + incx;
@@ -131,9 +131,9 @@ namespace Vectrix3D.VxLib.Bitmapping
             }
             else
             {
-                yinc = (float)absdx / absdy * Mathf.Sign(dx);
+                yinc = absdx / absdy * Mathf.Sign(dx);
                 y = x1 - yinc;
-                fr = 1/(float)absdy;
+                fr = 1/absdy;
                 f = -fr;
                 incx = Mathf.Signi(dy);
                 end = (int)y2 + incx;
@@ -153,9 +153,9 @@ namespace Vectrix3D.VxLib.Bitmapping
             int incx, end;
             if (absdx > absdy)
             {
-                yinc = (float)absdy / absdx * Mathf.Sign(dy);
+                yinc = absdy / absdx * Mathf.Sign(dy);
                 y = y1 - yinc;
-                fr = 1 / (float)absdx;
+                fr = 1 / absdx;
                 f = -fr;
                 incx = Mathf.Signi(dx);
                 end = (int)x2 + incx;
@@ -181,9 +181,9 @@ namespace Vectrix3D.VxLib.Bitmapping
             }
             else
             {
-                yinc = (float)absdx / absdy * Mathf.Sign(dx);
+                yinc = absdx / absdy * Mathf.Sign(dx);
                 y = x1 - yinc;
-                fr = 1 / (float)absdy;
+                fr = 1 / absdy;
                 f = -fr;
                 incx = Mathf.Signi(dy);
                 end = (int)y2 + incx;

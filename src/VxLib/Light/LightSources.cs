@@ -373,7 +373,7 @@ namespace Vectrix3D.VxLib.Light
         /// </summary>
         /// <param name="sl">másolt objektum</param>
         private ConstantLight(ConstantLight sl)
-            : base ((LightSource)sl) { }
+            : base (sl) { }
         
         /// <summary>
         /// indítókonstruktor
@@ -413,7 +413,7 @@ namespace Vectrix3D.VxLib.Light
         /// </summary>
         /// <param name="al">másolt objektum</param>
         private AmbientLight(AmbientLight al)
-            : base((LightSource)al) {}
+            : base(al) {}
 
         /// <summary>
         /// Indító konstruktor
@@ -473,7 +473,7 @@ namespace Vectrix3D.VxLib.Light
         /// </summary>
         /// <param name="edl">light source object instance</param>
         protected ExpDecayLight(ExpDecayLight edl)
-            : base((LightSource)edl)
+            : base(edl)
         {
             this.HalfLifeDistance = edl.HalfLifeDistance;
         }
@@ -524,7 +524,7 @@ namespace Vectrix3D.VxLib.Light
         /// </summary>
         /// <param name="al">original objektum</param>
         private DiffuseLight(DiffuseLight al)
-            : base((ExpDecayLight)al)
+            : base(al)
         { }
 
         /// <summary>
@@ -585,7 +585,7 @@ namespace Vectrix3D.VxLib.Light
         /// </summary>
         /// <param name="sl">original objektum</param>
         private SpecularLight(SpecularLight sl)
-            : base((ExpDecayLight)sl)
+            : base(sl)
         { }
 
         /// <summary>
