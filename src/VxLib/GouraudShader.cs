@@ -173,18 +173,16 @@ namespace Vectrix3D.VxLib
                         felezo += dy; int aka;
                         aka = (int)(felezo2 += dz); a += lel;
                         spty = Mathf.Truncate(felezo);
-                        int ott, ett, akk, ikk, aak;
                         float arle1, arle2, arle3, arle4;
                         arle1 = felezo - spty;
-                        ott = spty - 1; ett = spty + 1; akk = spty; ikk = aka; aak = ptx;
                         arle4 = 0.75F - Mathf.Abs((arle1 - 0.5F)) * 0.5F;
                         arle2 = Mathf.Max(0.5F - arle1 * 0.8F, 0f);
                         arle3 = Mathf.Max(0.5F - (1f - arle1) * 0.8f, 0f);
-                        zBuff.push(aak, ott, ikk,
+                        zBuff.push(ptx, spty - 1, aka,
                                     ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, a), arle2));
-                        zBuff.push(aak, ett, ikk,
+                        zBuff.push(ptx, spty + 1, aka,
                                     ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, a), arle3));
-                        zBuff.push(aak, akk, ikk,
+                        zBuff.push(ptx, spty, aka,
                                     ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, a), arle4));
                     }
                 }
@@ -202,18 +200,16 @@ namespace Vectrix3D.VxLib
                         felezo += dx; int aka;
                         aka = (int)(felezo2 += dz); a += lel;
                         spty = Mathf.Truncate(felezo);
-                        int ott, ett, akk, ikk, aak;
                         float arle1, arle2, arle3, arle4;
                         arle1 = felezo - spty;
-                        ott = spty - 1; ett = spty + 1; akk = spty; ikk = aka; aak = ptx;
                         arle4 = 0.75F - Mathf.Abs((arle1 - 0.5F)) * 0.5F;
                         arle2 = Mathf.Max(0.5F - arle1 * 0.8F, 0f);
                         arle3 = Mathf.Max(0.5F - (1f - arle1) * 0.8f, 0f);
-                        zBuff.push(ott, aak, ikk,
+                        zBuff.push(spty - 1, ptx, aka,
                                     ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, a), arle2));
-                        zBuff.push(ett, aak, ikk,
+                        zBuff.push(spty + 1, ptx, aka,
                                     ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, a), arle3));
-                        zBuff.push(akk, aak, ikk,
+                        zBuff.push(spty, ptx, aka,
                                     ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, a), arle4));
                     }
                 }

@@ -128,8 +128,7 @@ namespace Vectrix3D.VxLib {
                     vertexMap.Add(sv, dv);
                 }
                 foreach (Triangle st in shape.Triangles) {
-                    Triangle t = st;
-                    triangleList.Add(t.cloneRemap(vertexMap));
+                    triangleList.Add(st.cloneRemap(vertexMap));
                 }
                 foreach (Segment ss in shape.Segments)
                     segmentList.Add(ss.cloneRemap(vertexMap));

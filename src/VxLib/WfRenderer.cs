@@ -53,16 +53,14 @@ namespace Vectrix3D.VxLib {
                     vertexMap.Add(sv, dv);
                 }
                 foreach (Triangle st in shape.Triangles) {
-                    Triangle t = st;
-                    triangleList.Add(t.cloneRemap(vertexMap));
+                    triangleList.Add(st.cloneRemap(vertexMap));
                 }
                 foreach (Segment ss in shape.Segments) segmentList.Add(ss.cloneRemap(vertexMap));
 
                 vertexList = new ListC<Vertex>(vertexMap);
 
                 if (RenderNormals) {
-                    foreach (Triangle st in triangleList) {
-                        Triangle t = st;
+                    foreach (Triangle t in triangleList) {
                         Vertex v1 = new Vertex(t.getCentrePoint()), v2 = new Vertex(v1 + t.getNormal() * 10);
                         v1.color = ARGB.fromColor(Color.Yellow);
                         v2.color = ARGB.fromColor(Color.Yellow);

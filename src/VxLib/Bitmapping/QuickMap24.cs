@@ -61,8 +61,7 @@ namespace Vectrix3D.VxLib.Bitmapping
         public unsafe uint getPixelU(int x, int y)
         {
             b = scan0 + y * bmpData.Stride + x * 3;
-            uint dummy = ARGB.fromBytes(255, *(b + 2), *(b + 1), *b);
-            return dummy;
+            return ARGB.fromBytes(255, *(b + 2), *(b + 1), *b);
         }
         public unsafe void setPixelC(int x, int y, Color col)
         {
@@ -74,8 +73,7 @@ namespace Vectrix3D.VxLib.Bitmapping
         public unsafe Color getPixelC(int x, int y)
         {
             b = scan0 + y * bmpData.Stride + x * 3;
-            Color dummy = Color.FromArgb(255, *(b + 2), *(b + 1), *b);
-            return dummy;
+            return Color.FromArgb(255, *(b + 2), *(b + 1), *b);
         }
         public unsafe void invert()
         {

@@ -52,8 +52,7 @@ namespace Vectrix3D.VxLib.Bitmapping
         }
         public unsafe byte getPixelB(int x, int y)
         {
-            byte dummy = *(scan0 + y * bmpData.Stride + x * 3);
-            return dummy;
+            return *(scan0 + y * bmpData.Stride + x * 3);
         }
         public QuickMap8 clone()
         {
