@@ -1,5 +1,3 @@
-using System;
-
 namespace Vectrix3D.VxLib
 {
 	/// <summary>
@@ -17,7 +15,7 @@ namespace Vectrix3D.VxLib
 
 		private void transform(float radius)
 		{
-			applyTransform(Matrixf4d.scaling(radius, radius, radius).rotate((float)Math.PI / 2f, Vectorf4d.Left()));
+			applyTransform(Matrixf4d.scaling(radius, radius, radius).rotate(Const.HALF_PI, Vectorf4d.Left()));
 		}
 		public override Primitive.Primitives PrimitiveType
 		{
@@ -25,8 +23,8 @@ namespace Vectrix3D.VxLib
 		}
 		protected override Vertex paramFunc(float u, float v)
 		{
-			float phi =  2 * (float)Math.PI * u;
-			float theta = (float)Math.PI * v - (float)Math.PI / 2.0f;
+			float phi =  Const.TWO_PI * u;
+			float theta = Const.PI * v - Const.HALF_PI;
 			return new Vertex(Mathf.Cos(phi) * Mathf.Cos(theta), Mathf.Sin(phi) * Mathf.Cos(theta), Mathf.Sin(theta));
 		}
 

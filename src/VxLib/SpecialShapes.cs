@@ -27,7 +27,7 @@ namespace Vectrix3D.VxLib
 				g.properties["material"].Value = new Material(gridCol);
 				// shift it towards origin
 				g.applyTransform(Matrixf4d.translation(range * (Vectorf4d.Down() + Vectorf4d.Left()))
-										  .rotate(1.5707964f, Vectorf4d.Left()));
+										  .rotate(Const.HALF_PI, Vectorf4d.Left()));
 				addItem(g);
 			}
 
@@ -56,8 +56,8 @@ namespace Vectrix3D.VxLib
 				RigidConeShape arrow = new RigidConeShape(10, 20, 5, 2);
 
 				yaxis.append(arrow.applyTransform(Matrixf4d.identity().translate(new Vectorf4d(0, axis.y, 0))));
-				xaxis.append(arrow.applyTransform(Matrixf4d.identity().rotate(1.5707964f, Vectorf4d.Forward())));
-				zaxis.append(arrow.applyTransform(Matrixf4d.identity().rotate(1.5707964f, Vectorf4d.Down())));
+				xaxis.append(arrow.applyTransform(Matrixf4d.identity().rotate(Const.HALF_PI, Vectorf4d.Forward())));
+				zaxis.append(arrow.applyTransform(Matrixf4d.identity().rotate(Const.HALF_PI, Vectorf4d.Down())));
 			}
 
 			addItem(yaxis);
