@@ -23,17 +23,17 @@ namespace Vectrix3D.VxLib
         }
         public void activate()
         {
-            render = true;
+            active = true;
         }
         public void deactivate()
         {
             newTargetAction();
-            render = false;
+            active = false;
         }
         [System.ComponentModel.Browsable(false)]
         public bool IsActive
         {
-            get { return render; }
+            get { return active; }
         }
         protected override void newTargetAction()
         {
@@ -56,11 +56,11 @@ namespace Vectrix3D.VxLib
             switch (SelectionType)
             {
                 case SelectType.Vertex:
-                    return TargetShape.CoreVertices.IndexOf(hIv);
+                    return TargetShape.CoreVertices.IndexOf(currentVertex);
                 case SelectType.Face:
-                    return TargetShape.CoreTriangles.IndexOf(hIt);
+                    return TargetShape.CoreTriangles.IndexOf(currentTriangle);
                 case SelectType.VertexFamily:
-                    return TargetShape.CoreVertices.IndexOf(hIv);
+                    return TargetShape.CoreVertices.IndexOf(currentVertex);
             }
             return 0;
         }
@@ -82,7 +82,7 @@ namespace Vectrix3D.VxLib
         }
         public List<Vertex> getSelectedPoints()
         {
-            return IsActive ? sI : null;
+            return IsActive ? selectedVertices : null;
         }
         public void stepForward(int steps)
         {
@@ -93,19 +93,19 @@ namespace Vectrix3D.VxLib
                 case SelectType.Vertex:
                     {
                         ListC<Vertex> vertices = TargetShape.CoreVertices;
-                        hIv = vertices[((vertices.IndexOf(hIv) + steps) % vertices.Count)];
+                        currentVertex = vertices[((vertices.IndexOf(currentVertex) + steps) % vertices.Count)];
                         break;
                     }
                 case SelectType.Face:
                     {
                         ListC<Triangle> triangles = TargetShape.CoreTriangles;
-                        hIt = triangles[((triangles.IndexOf(hIt) + steps) % triangles.Count)];
+                        currentTriangle = triangles[((triangles.IndexOf(currentTriangle) + steps) % triangles.Count)];
                         break;
                     }
                 case SelectType.VertexFamily:
                     {
                         ListC<Vertex> vertices = TargetShape.CoreVertices;
-                        hIv = vertices[((vertices.IndexOf(hIv) + steps) % vertices.Count)];
+                        currentVertex = vertices[((vertices.IndexOf(currentVertex) + steps) % vertices.Count)];
                         break;
                     }
             }
@@ -121,22 +121,22 @@ namespace Vectrix3D.VxLib
                 case SelectType.Vertex:
                     {
                         ListC<Vertex> vertices = TargetShape.CoreVertices;
-                        int i = vertices.IndexOf(hIv) - steps;
-                        hIv = vertices[(i % vertices.Count + vertices.Count) % vertices.Count];
+                        int i = vertices.IndexOf(currentVertex) - steps;
+                        currentVertex = vertices[(i % vertices.Count + vertices.Count) % vertices.Count];
                         break;
                     }
                 case SelectType.Face:
                     {
                         ListC<Triangle> triangles = TargetShape.CoreTriangles;
-                        int i = triangles.IndexOf(hIt) - steps;
-                        hIt = triangles[(i % triangles.Count + triangles.Count) % triangles.Count];
+                        int i = triangles.IndexOf(currentTriangle) - steps;
+                        currentTriangle = triangles[(i % triangles.Count + triangles.Count) % triangles.Count];
                         break;
                     }
                 case SelectType.VertexFamily:
                     {
                         ListC<Vertex> vertices = TargetShape.CoreVertices;
-                        int i = vertices.IndexOf(hIv) - steps;
-                        hIv = vertices[(i % vertices.Count + vertices.Count) % vertices.Count];
+                        int i = vertices.IndexOf(currentVertex) - steps;
+                        currentVertex = vertices[(i % vertices.Count + vertices.Count) % vertices.Count];
                         break;
                     }
             }
@@ -151,19 +151,19 @@ namespace Vectrix3D.VxLib
                 case SelectType.Vertex:
                     {
                         ListC<Vertex> vertices = TargetShape.CoreVertices;
-                        hIv = vertices[index % vertices.Count];
+                        currentVertex = vertices[index % vertices.Count];
                         break;
                     }
                 case SelectType.Face:
                     {
                         ListC<Triangle> triangles = TargetShape.CoreTriangles;
-                        hIt = triangles[index % triangles.Count];
+                        currentTriangle = triangles[index % triangles.Count];
                         break;
                     }
                 case SelectType.VertexFamily:
                     {
                         ListC<Vertex> vertices = TargetShape.CoreVertices;
-                        hIv = vertices[index % vertices.Count];
+                        currentVertex = vertices[index % vertices.Count];
                         break;
                     }
             }
@@ -176,17 +176,17 @@ namespace Vectrix3D.VxLib
             switch (SelectionType)
             {
                 case SelectType.Vertex:
-                    select(hIv, true);
+                    select(currentVertex, true);
                     break;
                 case SelectType.Face:
-                    select(hIt.v1, false);
-                    select(hIt.v2, false);
-                    select(hIt.v3, false);
+                    select(currentTriangle.v1, false);
+                    select(currentTriangle.v2, false);
+                    select(currentTriangle.v3, false);
                     break;
                 case SelectType.VertexFamily:
                     foreach (Triangle t in TargetShape.CoreTriangles)
                     {
-                        if (t.has(hIv))
+                        if (t.has(currentVertex))
                         {
                             select(t.v1, false);
                             select(t.v2, false);
@@ -199,23 +199,23 @@ namespace Vectrix3D.VxLib
         }
         private void select(Vertex v, bool toggle)
         {
-            if (sI.Contains(v))
+            if (selectedVertices.Contains(v))
             {
                 if (toggle)
-                    sI.Remove(v);
+                    selectedVertices.Remove(v);
             }
             else
-                sI.Add(v);
+                selectedVertices.Add(v);
             needRedraw = true;
         }
         public void setVertexDiffuse(uint col)
         {
-            foreach (Vertex v in sI)
+            foreach (Vertex v in selectedVertices)
                 v.color = col;
         }
         public void deselectAll()
         {
-            sI.Clear();
+            selectedVertices.Clear();
             needRedraw = true;
         }
 
@@ -232,9 +232,9 @@ namespace Vectrix3D.VxLib
         {
             if (IsActive)
             {
-                Matrixf4d o = Matrixf4d.translation(v);
-                foreach (Vertex v_ in sI)
-                    v_.applyTransform(o);
+                Matrixf4d translation = Matrixf4d.translation(v);
+                foreach (Vertex selected in selectedVertices)
+                    selected.applyTransform(translation);
                 TargetShape.needUpdate = true;
                 needRedraw = true;
             }
@@ -249,7 +249,7 @@ namespace Vectrix3D.VxLib
                     case SelectType.Vertex:
                         if (TargetShape.CoreVertices.Count > 0)
                         {
-                            hIv = TargetShape.CoreVertices[0];
+                            currentVertex = TargetShape.CoreVertices[0];
                             valid = true;
                         }
                         else
@@ -258,7 +258,7 @@ namespace Vectrix3D.VxLib
                     case SelectType.Face:
                         if (TargetShape.CoreTriangles.Count > 0)
                         {
-                            hIt = TargetShape.CoreTriangles[0];
+                            currentTriangle = TargetShape.CoreTriangles[0];
                             valid = true;
                         }
                         else
@@ -267,7 +267,7 @@ namespace Vectrix3D.VxLib
                     case SelectType.VertexFamily:
                         if (TargetShape.CoreVertices.Count > 0)
                         {
-                            hIv = TargetShape.CoreVertices[0];
+                            currentVertex = TargetShape.CoreVertices[0];
                             valid = true;
                         }
                         else
@@ -294,32 +294,32 @@ namespace Vectrix3D.VxLib
             {
                 if (TargetShape is SplineShape)
                 {
-                    QuadShape cq = ((SplineShape)TargetShape).ControlQuad;
-                    cq.properties["shading"].Value = PxRenderer.ShadingType.Wireframe;
-                    cq.properties["material"].Value = new Material(Color.CornflowerBlue);
-                    addItem(cq);
+                    QuadShape controlQuad = ((SplineShape)TargetShape).ControlQuad;
+                    controlQuad.properties["shading"].Value = PxRenderer.ShadingType.Wireframe;
+                    controlQuad.properties["material"].Value = new Material(Color.CornflowerBlue);
+                    addItem(controlQuad);
                 }
                 switch (SelectionType)
                 {
                     case SelectType.Vertex:
-                        indicatorShape.append(vertexShape.clone().applyTransform(Matrixf4d.translationTo(hIv)));
+                        indicatorShape.append(vertexShape.clone().applyTransform(Matrixf4d.translationTo(currentVertex)));
                         break;
                     case SelectType.Face:
-                        indicatorShape.append(new SegmentShape(hIt.v1, hIt.v2));
-                        indicatorShape.append(new SegmentShape(hIt.v2, hIt.v3));
-                        indicatorShape.append(new SegmentShape(hIt.v3, hIt.v1));
+                        indicatorShape.append(new SegmentShape(currentTriangle.v1, currentTriangle.v2));
+                        indicatorShape.append(new SegmentShape(currentTriangle.v2, currentTriangle.v3));
+                        indicatorShape.append(new SegmentShape(currentTriangle.v3, currentTriangle.v1));
                         break;
                     case SelectType.VertexFamily:
-                        indicatorShape.append(vertexShape.clone().applyTransform(Matrixf4d.translationTo(hIv)));
+                        indicatorShape.append(vertexShape.clone().applyTransform(Matrixf4d.translationTo(currentVertex)));
                         foreach (Triangle t in TargetShape.CoreTriangles)
                         {
-                            if (t.has(hIv))
+                            if (t.has(currentVertex))
                             {
-                                if (hIv == t.v1)
+                                if (currentVertex == t.v1)
                                     indicatorShape.append(new SegmentShape(t.v2, t.v3));
-                                else if (hIv == t.v2)
+                                else if (currentVertex == t.v2)
                                     indicatorShape.append(new SegmentShape(t.v1, t.v3));
-                                else if (hIv == t.v3)
+                                else if (currentVertex == t.v3)
                                     indicatorShape.append(new SegmentShape(t.v1, t.v2));
                             }
                         }
@@ -327,21 +327,21 @@ namespace Vectrix3D.VxLib
                 }
                 indicatorShape.properties["material"].Value = new Material(Color.Yellow);
                 addItem(indicatorShape);
-                foreach (Vertex v in sI)
+                foreach (Vertex v in selectedVertices)
                 {
-                    Shape vertexShape_ = vertexShape.clone();
-                    vertexShape_.properties["material"].Value = new Material(Color.Red);
-                    vertexShape_.applyTransform(Matrixf4d.scaling(new Vectorf4d(.5f, .5f, .5f)));
-                    vertexShape_.applyTransform(Matrixf4d.translationTo(v));
-                    addItem(vertexShape_);
+                    Shape selectedMarker = vertexShape.clone();
+                    selectedMarker.properties["material"].Value = new Material(Color.Red);
+                    selectedMarker.applyTransform(Matrixf4d.scaling(new Vectorf4d(.5f, .5f, .5f)));
+                    selectedMarker.applyTransform(Matrixf4d.translationTo(v));
+                    addItem(selectedMarker);
                 }
                 addItem(new AxesShape(new Vectorf4d(100f / scaling.x, 100f / scaling.y, 100f / scaling.z), false, false, 0, false));
             }
         }
-        private List<Vertex> sI = new List<Vertex>();
-        private Vertex hIv = null;
-        private Triangle hIt = null;
-        private bool render = false;
+        private List<Vertex> selectedVertices = new List<Vertex>();
+        private Vertex currentVertex = null;
+        private Triangle currentTriangle = null;
+        private bool active = false;
         private bool valid = false;
         private bool needRedraw = false;
     }
