@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using ColorMap = Vectrix3D.VxLib.Bitmapping.QuickMap24;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
 using Vectrix3D.VxLib;
@@ -13,10 +12,10 @@ namespace Vectrix3D
         private Scene scene;
         private WfRenderer renderer;
         private Bitmap original;
-        private ColorMap quickMap;
+        private QuickMap24 quickMap;
 
-        private Shape lshape;
-        private Shape pshape;
+        private Shape previewShape;
+        private Shape newShape;
         private int curIndex = -1;
         private bool updating = false;
         private int[] defaultXRes = { 1, 10, 1, 10, 10, 10, 10, 10, 10, 10, 26, 10, 25, 26, 0 };
@@ -31,7 +30,7 @@ namespace Vectrix3D
             scene.BackgroundColorC = Color.FromName("Control");
             
             original = new Bitmap(160, 100, PixelFormat.Format24bppRgb);
-            quickMap = new ColorMap(ref original);
+            quickMap = new QuickMap24(ref original);
 
             renderer = new WfRenderer(quickMap);
             picOut.Image = original;
@@ -39,7 +38,7 @@ namespace Vectrix3D
 
         public Shape Shape
         {
-            get { return pshape; }
+            get { return newShape; }
         }
 
         public DialogResult Show(IWin32Window owner, Scene s)
@@ -52,9 +51,9 @@ namespace Vectrix3D
 
         private void renderPreview(object sender, EventArgs e)
         {
-            if (lshape == null)
+            if (previewShape == null)
                 return;
-            lshape.rotate(Matrixf4d.rotation(0.049087387f, Vectorf4d.Up()));
+            previewShape.rotate(Matrixf4d.rotation(0.049087387f, Vectorf4d.Up()));
             renderer.renderScene(scene);
             picOut.Refresh();
         }
@@ -63,28 +62,28 @@ namespace Vectrix3D
         {
             updating = true;
 
-            Shape l = createShape();
-            if (l != null)
+            Shape shape = createShape();
+            if (shape != null)
             {
-                bool xusef = (defaultXRes[curIndex] > 0);
-                bool yusef = (defaultYRes[curIndex] > 0);
+                bool usesX = (defaultXRes[curIndex] > 0);
+                bool usesY = (defaultYRes[curIndex] > 0);
 
-                pshape = l.clone();
-                if (lshape != null)
-                    l.rotate(lshape.Transform);
-                lshape = l;
+                newShape = shape.clone();
+                if (previewShape != null)
+                    shape.rotate(previewShape.Transform);
+                previewShape = shape;
                 scene.clearItems();
-                scene.addItem(lshape);
+                scene.addItem(previewShape);
                 tmrRender.Enabled = chkPreview.Checked;
 
-                if (xusef)
+                if (usesX)
                 {
                     lblDefX.Text = defaultXRes[curIndex].ToString();
                     if (!rbtnCust.Checked)
                         numCustX.Value = defaultXRes[curIndex];
                 } else lblDefX.Text = "-";
 
-                if (yusef)
+                if (usesY)
                 {
                     lblDefY.Text = defaultYRes[curIndex].ToString();
                     if (!rbtnCust.Checked)
@@ -92,8 +91,8 @@ namespace Vectrix3D
                 }
                 else lblDefY.Text = "-";
 
-                numCustX.Enabled = rbtnCust.Checked ? xusef : false;
-                numCustY.Enabled = rbtnCust.Checked ? yusef : false;
+                numCustX.Enabled = rbtnCust.Checked ? usesX : false;
+                numCustY.Enabled = rbtnCust.Checked ? usesY : false;
                 lblDefX.Enabled = lblDefY.Enabled = rbtnDef.Checked;
                 
                 btnOk.Enabled = true;
@@ -115,53 +114,53 @@ namespace Vectrix3D
         {
             if (curIndex >= 0)
             {
-                int xUSE = rbtnDef.Checked ? defaultXRes[curIndex] : (int)numCustX.Value;
-                int yUSE = rbtnDef.Checked ? defaultYRes[curIndex] : (int)numCustY.Value;
+                int xRes = rbtnDef.Checked ? defaultXRes[curIndex] : (int)numCustX.Value;
+                int yRes = rbtnDef.Checked ? defaultYRes[curIndex] : (int)numCustY.Value;
 
                 Shape shape = new Shape();
                 switch (curIndex)
                 {
                     case 0:
-                        shape = new QuadShape(150, xUSE, yUSE);
+                        shape = new QuadShape(150, xRes, yRes);
                         break;
                     case 1:
-                        shape = new SineQuadShape(150, 100, xUSE, yUSE);
+                        shape = new SineQuadShape(150, 100, xRes, yRes);
                         break;
                     case 2:
-                        shape = new CubeShape(150, xUSE, yUSE);
+                        shape = new CubeShape(150, xRes, yRes);
                         break;
                     case 3:
-                        shape = new SphereShape(100, xUSE, yUSE);
+                        shape = new SphereShape(100, xRes, yRes);
                         break;
                     case 4:
-                        shape = new Capsule(xUSE, yUSE, 100, Primitive.SeamType.Closed);
+                        shape = new Capsule(xRes, yRes, 100, Primitive.SeamType.Closed);
                         break;
                     case 5:
-                        shape = new ConeShape(100, 150, xUSE, yUSE);
+                        shape = new ConeShape(100, 150, xRes, yRes);
                         break;
                     case 6:
-                        shape = new RigidConeShape(100, 150, xUSE, yUSE);
+                        shape = new RigidConeShape(100, 150, xRes, yRes);
                         break;
                     case 7:
-                        shape = new CylinderShape(100, 150, xUSE, yUSE);
+                        shape = new CylinderShape(100, 150, xRes, yRes);
                         break;
                     case 8:
-                        shape = new RigidCylinderShape(100, 150, xUSE, yUSE);
+                        shape = new RigidCylinderShape(100, 150, xRes, yRes);
                         break;
                     case 9:
-                        shape = new BezierPatchShape(150, xUSE);
+                        shape = new BezierPatchShape(150, xRes);
                         break;
                     case 10:
-                        shape = new TorusKnotShape(xUSE, yUSE);
+                        shape = new TorusKnotShape(xRes, yRes);
                         break;
                     case 11:
-                        shape = new TorusShape(100, xUSE, yUSE);
+                        shape = new TorusShape(100, xRes, yRes);
                         break;
                     case 12:
-                        shape = new HelixShape(100, 2, xUSE, yUSE);
+                        shape = new HelixShape(100, 2, xRes, yRes);
                         break;
                     case 13:
-                        shape = new FlowerShape(100, xUSE, yUSE);
+                        shape = new FlowerShape(100, xRes, yRes);
                         break;
                     case 14:
                         shape = new Shape();
@@ -174,10 +173,10 @@ namespace Vectrix3D
 
                 if (shape != null && chkDblSide.Checked)
                 {
-                    CompositeShape shape_dblSide = new CompositeShape();
-                    shape_dblSide.append(shape);
-                    shape_dblSide.appendMirror();
-                    shape = shape_dblSide;
+                    CompositeShape doubleSided = new CompositeShape();
+                    doubleSided.append(shape);
+                    doubleSided.appendMirror();
+                    shape = doubleSided;
                 }
                 return shape;
             }
