@@ -35,30 +35,30 @@ namespace Vectrix3D.VxLib
             // bresham types algorithm, simple blend form
             // color is flat
             float ax = Mathf.Abs(dx), ay = Mathf.Abs(dy), az = Mathf.Abs(dz);
-            int rU, rM;
-            float p, rX, tz, uz;
+            int majorStep, majorEnd;
+            float minor, minorStep, z, zStep;
             uint fc = Blend.blendARGB(s.v1.color, s.v2.color);
             if (ax > ay)
             {
-                rX = ay / ax * Mathf.Sign(dy);
-                p = s.v1.y - rX;
-                uz = az / ax * Mathf.Sign(dz);
-                tz = s.v1.z - uz;
-                rU = Mathf.Signi(dx);
-                rM = (int)s.v2.x + rU;
-                for (int u = (int)s.v1.x; u != rM; u += rU)
-                    zBuff.push(u, (int)(p += rX), (int)(tz += uz), fc);
+                minorStep = ay / ax * Mathf.Sign(dy);
+                minor = s.v1.y - minorStep;
+                zStep = az / ax * Mathf.Sign(dz);
+                z = s.v1.z - zStep;
+                majorStep = Mathf.Signi(dx);
+                majorEnd = (int)s.v2.x + majorStep;
+                for (int major = (int)s.v1.x; major != majorEnd; major += majorStep)
+                    zBuff.push(major, (int)(minor += minorStep), (int)(z += zStep), fc);
             }
             else
             {
-                rX = ax / ay * Mathf.Sign(dx);
-                p = s.v1.x - rX;
-                uz = az / ay * Mathf.Sign(dz);
-                tz = s.v1.z - uz;
-                rU = Mathf.Signi(dy);
-                rM = (int)s.v2.y + rU;
-                for (int u = (int)s.v1.y; u != rM; u += rU)
-                    zBuff.push((int)(p += rX), u, (int)(tz += uz), fc);
+                minorStep = ax / ay * Mathf.Sign(dx);
+                minor = s.v1.x - minorStep;
+                zStep = az / ay * Mathf.Sign(dz);
+                z = s.v1.z - zStep;
+                majorStep = Mathf.Signi(dy);
+                majorEnd = (int)s.v2.y + majorStep;
+                for (int major = (int)s.v1.y; major != majorEnd; major += majorStep)
+                    zBuff.push((int)(minor += minorStep), major, (int)(z += zStep), fc);
             }
         }
     }

@@ -146,71 +146,71 @@ namespace Vectrix3D.VxLib
         /// <param name="s">a szakasz</param>
         public override void shadeSegment(Segment s)
         {
-            float hosszusag = s.v2.x - s.v1.x;
-            float hosszusag2 = s.v2.y - s.v1.y;
-            float hosszusag3 = s.v2.z - s.v1.z;
+            float dx = s.v2.x - s.v1.x;
+            float dy = s.v2.y - s.v1.y;
+            float dz = s.v2.z - s.v1.z;
 
             #region vonalazó algoritmus
-            if (Mathf.Sqrt(hosszusag * hosszusag + hosszusag2 * hosszusag2 + hosszusag3 * hosszusag3) >= 1f)
+            if (Mathf.Sqrt(dx * dx + dy * dy + dz * dz) >= 1f)
             {
-                float meret = Mathf.Abs(hosszusag); float meret2 = Mathf.Abs(hosszusag2);
-                float meret3 = Mathf.Abs(hosszusag3);
-                float dx, dy, dz, felezo, felezo2, lel, a;
-                int ptx, pmaxx, spty, stepsign;
+                float ax = Mathf.Abs(dx); float ay = Mathf.Abs(dy);
+                float az = Mathf.Abs(dz);
+                float minorStep, zStep, minor, z, blendStep, blend;
+                int major, majorEnd, minorPixel, majorStep;
 
-                if (meret > meret2)
+                if (ax > ay)
                 {
                     /* x a vonal hossza, azon végigmegyek */
-                    dy = (meret2 / meret) * Mathf.Sign(hosszusag2); felezo = s.v1.y - dy;
-                    dz = (meret3 / meret) * Mathf.Sign(hosszusag3);
-                    felezo2 = s.v1.z - dz;
+                    minorStep = (ay / ax) * Mathf.Sign(dy); minor = s.v1.y - minorStep;
+                    zStep = (az / ax) * Mathf.Sign(dz);
+                    z = s.v1.z - zStep;
 
-                    lel = 1f / meret; a = -lel;
-                    stepsign = Mathf.Signi(hosszusag);
-                    pmaxx = (int)s.v2.x + stepsign;
-                    for (ptx = (int)s.v1.x; ptx != pmaxx; ptx += stepsign)
+                    blendStep = 1f / ax; blend = -blendStep;
+                    majorStep = Mathf.Signi(dx);
+                    majorEnd = (int)s.v2.x + majorStep;
+                    for (major = (int)s.v1.x; major != majorEnd; major += majorStep)
                     {
-                        felezo += dy; int aka;
-                        aka = (int)(felezo2 += dz); a += lel;
-                        spty = Mathf.Truncate(felezo);
-                        float arle1, arle2, arle3, arle4;
-                        arle1 = felezo - spty;
-                        arle4 = 0.75F - Mathf.Abs((arle1 - 0.5F)) * 0.5F;
-                        arle2 = Mathf.Max(0.5F - arle1 * 0.8F, 0f);
-                        arle3 = Mathf.Max(0.5F - (1f - arle1) * 0.8f, 0f);
-                        zBuff.push(ptx, spty - 1, aka,
-                                    ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, a), arle2));
-                        zBuff.push(ptx, spty + 1, aka,
-                                    ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, a), arle3));
-                        zBuff.push(ptx, spty, aka,
-                                    ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, a), arle4));
+                        minor += minorStep; int zPixel;
+                        zPixel = (int)(z += zStep); blend += blendStep;
+                        minorPixel = Mathf.Truncate(minor);
+                        float fraction, alphaBefore, alphaAfter, alphaCentre;
+                        fraction = minor - minorPixel;
+                        alphaCentre = 0.75F - Mathf.Abs((fraction - 0.5F)) * 0.5F;
+                        alphaBefore = Mathf.Max(0.5F - fraction * 0.8F, 0f);
+                        alphaAfter = Mathf.Max(0.5F - (1f - fraction) * 0.8f, 0f);
+                        zBuff.push(major, minorPixel - 1, zPixel,
+                                    ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, blend), alphaBefore));
+                        zBuff.push(major, minorPixel + 1, zPixel,
+                                    ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, blend), alphaAfter));
+                        zBuff.push(major, minorPixel, zPixel,
+                                    ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, blend), alphaCentre));
                     }
                 }
                 else
                 {
                     /* y a vonal hossza, azon végigmegyek */
-                    dx = (meret / meret2) * Mathf.Sign(hosszusag); felezo = s.v1.x - dx;
-                    dz = (meret3 / meret2) * Mathf.Sign(hosszusag3);
-                    felezo2 = s.v1.z - dz;
-                    lel = 1f / meret2; a = -lel;
-                    stepsign = Mathf.Signi(hosszusag2);
-                    pmaxx = (int)s.v2.y + stepsign;
-                    for (ptx = (int)s.v1.y; ptx != pmaxx; ptx += stepsign)
+                    minorStep = (ax / ay) * Mathf.Sign(dx); minor = s.v1.x - minorStep;
+                    zStep = (az / ay) * Mathf.Sign(dz);
+                    z = s.v1.z - zStep;
+                    blendStep = 1f / ay; blend = -blendStep;
+                    majorStep = Mathf.Signi(dy);
+                    majorEnd = (int)s.v2.y + majorStep;
+                    for (major = (int)s.v1.y; major != majorEnd; major += majorStep)
                     {
-                        felezo += dx; int aka;
-                        aka = (int)(felezo2 += dz); a += lel;
-                        spty = Mathf.Truncate(felezo);
-                        float arle1, arle2, arle3, arle4;
-                        arle1 = felezo - spty;
-                        arle4 = 0.75F - Mathf.Abs((arle1 - 0.5F)) * 0.5F;
-                        arle2 = Mathf.Max(0.5F - arle1 * 0.8F, 0f);
-                        arle3 = Mathf.Max(0.5F - (1f - arle1) * 0.8f, 0f);
-                        zBuff.push(spty - 1, ptx, aka,
-                                    ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, a), arle2));
-                        zBuff.push(spty + 1, ptx, aka,
-                                    ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, a), arle3));
-                        zBuff.push(spty, ptx, aka,
-                                    ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, a), arle4));
+                        minor += minorStep; int zPixel;
+                        zPixel = (int)(z += zStep); blend += blendStep;
+                        minorPixel = Mathf.Truncate(minor);
+                        float fraction, alphaBefore, alphaAfter, alphaCentre;
+                        fraction = minor - minorPixel;
+                        alphaCentre = 0.75F - Mathf.Abs((fraction - 0.5F)) * 0.5F;
+                        alphaBefore = Mathf.Max(0.5F - fraction * 0.8F, 0f);
+                        alphaAfter = Mathf.Max(0.5F - (1f - fraction) * 0.8f, 0f);
+                        zBuff.push(minorPixel - 1, major, zPixel,
+                                    ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, blend), alphaBefore));
+                        zBuff.push(minorPixel + 1, major, zPixel,
+                                    ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, blend), alphaAfter));
+                        zBuff.push(minorPixel, major, zPixel,
+                                    ARGB.setAlpha(Blend.blendARGB(s.v1.color, s.v2.color, blend), alphaCentre));
                     }
                 }
             #endregion
