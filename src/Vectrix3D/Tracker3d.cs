@@ -12,7 +12,7 @@ namespace Vectrix3D
         private TrackMode tMode = TrackMode.Pan;
         private Scene scene;
         private float camSpeedAmp = 3;
-        private int dx, dy;
+        private int lastX, lastY;
         private float distRp;
         private Matrixf4d camBasis;
 
@@ -120,8 +120,8 @@ namespace Vectrix3D
                     break;
             }
 
-            dx = args.X;
-            dy = args.Y;
+            lastX = args.X;
+            lastY = args.Y;
         }
 
         public void drop()
@@ -134,8 +134,8 @@ namespace Vectrix3D
             if (isEngaged)
             {
                 mouseAction(args);
-                dx = args.X;
-                dy = args.Y;
+                lastX = args.X;
+                lastY = args.Y;
             }
         }
 
@@ -147,76 +147,76 @@ namespace Vectrix3D
         private void actionOrient(MouseEventArgs args)
         {
             distRp = 1f / scene.camera.distanceToObject;
-            scene.camera.pitchRelTarget(Mathf.Atan((dy - args.Y) * camSpeedAmp * distRp));
-            scene.camera.yawRelTarget(Mathf.Atan((dx - args.X) * camSpeedAmp * distRp));
+            scene.camera.pitchRelTarget(Mathf.Atan((lastY - args.Y) * camSpeedAmp * distRp));
+            scene.camera.yawRelTarget(Mathf.Atan((lastX - args.X) * camSpeedAmp * distRp));
         }
 
         private void actionZoom(MouseEventArgs args)
         {
-            if (args.Y != 0 && dy != 0)
-                scene.camera.zoomRelTarget((float)args.Y / dy);
+            if (args.Y != 0 && lastY != 0)
+                scene.camera.zoomRelTarget((float)args.Y / lastY);
         }
 
         private void actionLookAtXZ(MouseEventArgs args)
         {
             distRp = 1f / scene.camera.distanceToObject;
-            scene.camera.pitchRelPosition(Mathf.Atan((dy - args.Y) * camSpeedAmp * distRp));
-            scene.camera.yawRelPosition(Mathf.Atan((dx - args.X) * camSpeedAmp * distRp));
+            scene.camera.pitchRelPosition(Mathf.Atan((lastY - args.Y) * camSpeedAmp * distRp));
+            scene.camera.yawRelPosition(Mathf.Atan((lastX - args.X) * camSpeedAmp * distRp));
         }
 
         private void actionLookAtY(MouseEventArgs args)
         {
-            if (args.Y != 0 && dy != 0)
-                scene.camera.zoomRelPosition((float)args.Y / dy);
+            if (args.Y != 0 && lastY != 0)
+                scene.camera.zoomRelPosition((float)args.Y / lastY);
         }
 
         private void actionTranslateXZ(MouseEventArgs args)
         {
-            Vectorf4d trn = scene.camera.BasisMx * new Vectorf4d(2 * (args.X - dx), 2 * (dy - args.Y), 0);
+            Vectorf4d trn = scene.camera.BasisMx * new Vectorf4d(2 * (args.X - lastX), 2 * (lastY - args.Y), 0);
             trn.y = 0;
             scene.SelectedItem.translate(Matrixf4d.translation(trn));
         }
 
         private void actionTranslateY(MouseEventArgs args)
         {
-            scene.SelectedItem.translate(Matrixf4d.translation(0, 2 * (dy - args.Y), 0));
+            scene.SelectedItem.translate(Matrixf4d.translation(0, 2 * (lastY - args.Y), 0));
         }
 
         private void actionScaleXZ(MouseEventArgs args)
         {
-            if (args.X != 0 && args.Y != 0 && dx != 0 && dy != 0)
-                scene.SelectedItem.scale(Matrixf4d.scaling((float)args.X / dx, 1, (float)args.Y / dy));
+            if (args.X != 0 && args.Y != 0 && lastX != 0 && lastY != 0)
+                scene.SelectedItem.scale(Matrixf4d.scaling((float)args.X / lastX, 1, (float)args.Y / lastY));
         }
 
         private void actionScaleY(MouseEventArgs args)
         {
-            if (args.Y != 0 && dy != 0)
-                scene.SelectedItem.scale(Matrixf4d.scaling(1, (float)dy / args.Y, 1));
+            if (args.Y != 0 && lastY != 0)
+                scene.SelectedItem.scale(Matrixf4d.scaling(1, (float)lastY / args.Y, 1));
         }
 
         private void actionRotateXY(MouseEventArgs args)
         {
             distRp = 1f / scene.camera.distanceToObject;
             camBasis = scene.camera.BasisMx;
-            scene.SelectedItem.rotate(Matrixf4d.rotation(Mathf.Atan((args.X - dx) * 3 * distRp), camBasis * Vectorf4d.Up()));
-            scene.SelectedItem.rotate(Matrixf4d.rotation(Mathf.Atan((args.Y - dy) * 3 * distRp), camBasis * Vectorf4d.Right()));
+            scene.SelectedItem.rotate(Matrixf4d.rotation(Mathf.Atan((args.X - lastX) * 3 * distRp), camBasis * Vectorf4d.Up()));
+            scene.SelectedItem.rotate(Matrixf4d.rotation(Mathf.Atan((args.Y - lastY) * 3 * distRp), camBasis * Vectorf4d.Right()));
         }
 
         private void actionRotateZ(MouseEventArgs args)
         {
             distRp = 1f / scene.camera.distanceToObject;
             camBasis = scene.camera.BasisMx;
-            scene.SelectedItem.rotate(Matrixf4d.rotation(Mathf.Atan((dx - args.X) * 3 * distRp), camBasis * Vectorf4d.Back()));
+            scene.SelectedItem.rotate(Matrixf4d.rotation(Mathf.Atan((lastX - args.X) * 3 * distRp), camBasis * Vectorf4d.Back()));
         }
 
         private void actionTranslatePointXZ(MouseEventArgs args)
         {
-            scene.MeshDesignTool.translate(new Vectorf4d(2 * (args.X - dx), 0, 2 * (args.Y - dy)));
+            scene.MeshDesignTool.translate(new Vectorf4d(2 * (args.X - lastX), 0, 2 * (args.Y - lastY)));
         }
 
         private void actionTranslatePointY(MouseEventArgs args)
         {
-            scene.MeshDesignTool.translate(new Vectorf4d(0, 2 * (dy - args.Y), 0));
+            scene.MeshDesignTool.translate(new Vectorf4d(0, 2 * (lastY - args.Y), 0));
         }
     }
 }
