@@ -43,7 +43,7 @@ public class Frustum{
 		}
 		return result;
 	}
-	public ListC<Segment> clipSegements(ref ListC<Segment> segments, ref ListC<Vertex> vertices){
+	public ListC<Segment> clipSegments(ref ListC<Segment> segments, ref ListC<Vertex> vertices){
 		ListC<Segment> result = segments;
 		foreach(Plane plane in planes){
 			result = plane.clipSegments(ref result, ref vertices);

@@ -5,7 +5,7 @@ namespace Vectrix3D.VxLib
 {
     public class Material : ICloneable, ITypedCloneable<Material>
     {
-        #region shit
+        #region fields
         private uint ambient;
         private uint diffuse;
         private uint specular;

@@ -139,7 +139,7 @@ namespace Vectrix3D.VxLib {
 
                 tmrClip.start();
                 triangleList = frustum.clipTriangles(ref triangleList, ref vertexList);
-                segmentList = frustum.clipSegements(ref segmentList, ref vertexList);
+                segmentList = frustum.clipSegments(ref segmentList, ref vertexList);
                 tmrClip.stop();
 
                 tmrPProj.start();

@@ -75,7 +75,7 @@ namespace Vectrix3D.VxLib
             return v.Equals(v1) || v.Equals(v2) || v.Equals(v3);
         }
 
-        public bool iss(Vertex v1, Vertex v2, Vertex v3)
+        public bool consistsOf(Vertex v1, Vertex v2, Vertex v3)
         {
             return has(v1) && has(v2) && has(v3);
         }

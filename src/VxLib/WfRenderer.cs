@@ -71,7 +71,7 @@ namespace Vectrix3D.VxLib {
                 }
 
                 triangleList = frustum.clipTriangles(ref triangleList, ref vertexList);
-                segmentList = frustum.clipSegements(ref segmentList, ref vertexList);
+                segmentList = frustum.clipSegments(ref segmentList, ref vertexList);
 
                 vertexList.ForEach(v => {
                     v.applyTransform(pcv).perspectiveDivide();

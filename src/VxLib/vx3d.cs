@@ -604,10 +604,9 @@ public abstract class SymbolAssembler {
 	/// <param name="symbolNbr">Number of symbols on the symbol bitmap</param>
 	/// <param name="symbolStride">Number of symbols per line on the symbol bitmap</param>
 	public static Bitmap assemble(string text, Bitmap symbolBmp, string symbolStr, int symbolNbr, int symbolStride) {
-		int stround = symbolNbr/symbolStride,
-		strd = symbolStride;
-		int imgWidth = (symbolBmp.Width-strd-1)/strd,
-			imgHeight = (symbolBmp.Height-stround-1)/stround;
+		int symbolRows = symbolNbr/symbolStride;
+		int imgWidth = (symbolBmp.Width-symbolStride-1)/symbolStride,
+			imgHeight = (symbolBmp.Height-symbolRows-1)/symbolRows;
 		if(text == string.Empty) throw new Exception("SymbolAssembler: Empty string found");
 
 		Bitmap ret = new Bitmap(imgWidth*text.Length, imgHeight, PixelFormat.Format24bppRgb);
@@ -619,8 +618,8 @@ public abstract class SymbolAssembler {
 				ret.Dispose();
 				throw new Exception("SymbolAssembler: Provided symbol unavailable");
 			}
-			int x = (j%strd)*imgWidth+j%strd,
-				y = (j/strd)*imgHeight+j/strd;
+			int x = (j%symbolStride)*imgWidth+j%symbolStride,
+				y = (j/symbolStride)*imgHeight+j/symbolStride;
 			RectangleF sourceRect = new RectangleF(x+1, y+1, imgWidth, imgHeight);
 			RectangleF destRect = new RectangleF(i*imgWidth, 0, imgWidth, imgHeight);
 			gfx.DrawImage(symbolBmp, destRect, sourceRect, GraphicsUnit.Pixel);
