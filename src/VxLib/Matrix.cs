@@ -5,22 +5,22 @@ namespace Vectrix3D.VxLib
 {
     public class Matrix
     {
-        private int i, j;
+        private int rows, cols;
         private float[, ] mx;
         public Matrix(int rows, int cols)
         {
             if(cols<1 || rows<1) throw new Exception("Illegal matrix dimensions");
-            i = rows; j = cols;
-            mx = new float[i,j];
+            this.rows = rows; this.cols = cols;
+            mx = new float[rows,cols];
         }
         public Matrix(Matrix m)
         {
             if (m == null) return;
-            i = m.Rows; j = m.Cols;
-            mx = new float[i, j];
-            for (int r = 0; r < i; r++)
+            rows = m.Rows; cols = m.Cols;
+            mx = new float[rows, cols];
+            for (int r = 0; r < rows; r++)
             {
-                for (int c = 0; c < j; c++) mx[r, c] = m[r, c];
+                for (int c = 0; c < cols; c++) mx[r, c] = m[r, c];
             }
         }
         public virtual float this[int i, int j]
@@ -30,11 +30,11 @@ namespace Vectrix3D.VxLib
         }
         public int Rows
         {
-            get{return i;}
+            get{return rows;}
         }
         public int Cols
         {
-            get { return j; }
+            get { return cols; }
         }
         public static Matrix operator* (Matrix m1, Matrix m2)
         {
