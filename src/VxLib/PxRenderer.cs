@@ -245,16 +245,16 @@ namespace Vectrix3D.VxLib {
                     x[0] = y[1] = det = 1;
                     x[1] = y[0] = 0;
                 }
-                float temp = 1f / det;
+                float rcDet = 1f / det;
                 Vectorf4d s = new Vectorf4d(
-                    temp * (y[1] * QP[0].x - y[0] * QP[1].x),
-                    temp * (y[1] * QP[0].y - y[0] * QP[1].y),
-                    temp * (y[1] * QP[0].z - y[0] * QP[1].z)
+                    rcDet * (y[1] * QP[0].x - y[0] * QP[1].x),
+                    rcDet * (y[1] * QP[0].y - y[0] * QP[1].y),
+                    rcDet * (y[1] * QP[0].z - y[0] * QP[1].z)
                     );
                 Vectorf4d tt = new Vectorf4d(
-                    temp * (x[0] * QP[1].x - x[1] * QP[0].x),
-                    temp * (x[0] * QP[1].y - x[1] * QP[0].y),
-                    temp * (x[0] * QP[1].z - x[1] * QP[0].z)
+                    rcDet * (x[0] * QP[1].x - x[1] * QP[0].x),
+                    rcDet * (x[0] * QP[1].y - x[1] * QP[0].y),
+                    rcDet * (x[0] * QP[1].z - x[1] * QP[0].z)
                     );
                 setVertexTangent(t.v1, s, tt);
                 setVertexTangent(t.v2, s, tt);

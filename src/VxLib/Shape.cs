@@ -382,8 +382,8 @@ namespace Vectrix3D.VxLib {
 			switch (e.ShapeProperty.Key) {
 				case "material_presence":		e.Value = properties["material"].Presence; break;
 				case "material_preset":			ShapeProperty xsp = properties["material"];
-												int xint = ((Material)xsp.Value).MaterialEnumIndex;
-												if (xint > -1) e.Value = (Materials.MaterialPreset)xint;
+												int presetIndex = ((Material)xsp.Value).MaterialEnumIndex;
+												if (presetIndex > -1) e.Value = (Materials.MaterialPreset)presetIndex;
 												break;
 				case "material_ambient":		e.Value = ARGB.toColor (((Material)properties["material"].Value).Ambient); break;
 				case "material_diffuse":		e.Value = ARGB.toColor (((Material)properties["material"].Value).Diffuse); break;
@@ -423,8 +423,8 @@ namespace Vectrix3D.VxLib {
 		protected virtual void setProperty (PropertyEventArgs e) {
 			ShapeProperty xsp;
 			switch (e.ShapeProperty.Key) {
-				case "material_presence":		ShapeProperty.PresenceState xpr = (ShapeProperty.PresenceState)e.Value;
-												if (xpr != ShapeProperty.PresenceState.None) properties["material"].Presence = xpr;
+				case "material_presence":		ShapeProperty.PresenceState presence = (ShapeProperty.PresenceState)e.Value;
+												if (presence != ShapeProperty.PresenceState.None) properties["material"].Presence = presence;
 												break;
 				case "material_preset":			xsp = properties["material"];
 												Material mtrl = (Material)xsp.Value;
@@ -438,34 +438,34 @@ namespace Vectrix3D.VxLib {
 				case "material_shinyness":		((Material)properties["material"].Value).Shinyness = (int)e.Value; break;
 				case "material_alpha":			((Material)properties["material"].Value).Alpha = (byte)e.Value; break;
 				case "diffusemap_presence":		properties["diffusemap"].Presence = (ShapeProperty.PresenceState)e.Value; break;
-				case "diffusemap_img":			bool xbool = e.Value == null;
+				case "diffusemap_img":			bool cleared = e.Value == null;
 												xsp = properties["diffusemap"];
-												xsp.Value = xbool ? null : new DiffuseMap (MapRegistry.register ((Image)e.Value));
+												xsp.Value = cleared ? null : new DiffuseMap (MapRegistry.register ((Image)e.Value));
 												diffuseOptBag["diffusemap_filtering"].IsReadOnly =
 												diffuseOptBag["diffusemap_xtile"].IsReadOnly =
-												diffuseOptBag["diffusemap_ytile"].IsReadOnly = xbool;
+												diffuseOptBag["diffusemap_ytile"].IsReadOnly = cleared;
 												break;
 				case "diffusemap_filtering":	((DiffuseMap)properties["diffusemap"].Value).Filtering = (Map.FilterMode)e.Value; break;
 				case "diffusemap_xtile":		((DiffuseMap)properties["diffusemap"].Value).TilingX = (int)e.Value; break;
 				case "diffusemap_ytile":		((DiffuseMap)properties["diffusemap"].Value).TilingY = (int)e.Value; break;
 				case "alphamap_presence":		properties["alphamap"].Presence = (ShapeProperty.PresenceState)e.Value; break;
-				case "alphamap_img":			xbool = e.Value == null;
+				case "alphamap_img":			cleared = e.Value == null;
 												xsp = properties["alphamap"];
-												xsp.Value = xbool ? null : new AlphaMap (MapRegistry.register ((Image)e.Value));
+												xsp.Value = cleared ? null : new AlphaMap (MapRegistry.register ((Image)e.Value));
 												alphaOptBag["alphamap_filtering"].IsReadOnly =
 												alphaOptBag["alphamap_xtile"].IsReadOnly =
-												alphaOptBag["alphamap_ytile"].IsReadOnly = xbool;
+												alphaOptBag["alphamap_ytile"].IsReadOnly = cleared;
 												break;
 				case "alphamap_filtering":		((AlphaMap)properties["alphamap"].Value).Filtering = (Map.FilterMode)e.Value; break;
 				case "alphamap_xtile":			((AlphaMap)properties["alphamap"].Value).TilingX = (int)e.Value; break;
 				case "alphamap_ytile":			((AlphaMap)properties["alphamap"].Value).TilingY = (int)e.Value; break;
 				case "bumpmap_presence":		properties["bumpmap"].Presence = (ShapeProperty.PresenceState)e.Value; break;
-				case "bumpmap_img":				xbool = e.Value == null;
+				case "bumpmap_img":				cleared = e.Value == null;
 												xsp = properties["bumpmap"];
-												xsp.Value = xbool ? null : new BumpMap (MapRegistry.register ((Image)e.Value));
+												xsp.Value = cleared ? null : new BumpMap (MapRegistry.register ((Image)e.Value));
 												bumpOptBag["bumpmap_filtering"].IsReadOnly =
 												bumpOptBag["bumpmap_xtile"].IsReadOnly =
-												bumpOptBag["bumpmap_ytile"].IsReadOnly = xbool;
+												bumpOptBag["bumpmap_ytile"].IsReadOnly = cleared;
 												break;
 				case "bumpmap_filtering":		((BumpMap)properties["bumpmap"].Value).Filtering = (Map.FilterMode)e.Value; break;
 				case "bumpmap_xtile":			((BumpMap)properties["bumpmap"].Value).TilingX = (int)e.Value; break;

@@ -185,8 +185,8 @@ namespace Vectrix3D.VxLib {
 		}
 
 		public uint getBlend(int zFar, uint bgCol) {
-			uint temp=Blend.blendRGB(col, bgCol, Mathf.Pow((float)depth/zFar, 4));
-			return next==null?temp:Blend.blendRGBbyAlpha(temp, next.getBlend(zFar, bgCol));
+			uint fogged=Blend.blendRGB(col, bgCol, Mathf.Pow((float)depth/zFar, 4));
+			return next==null?fogged:Blend.blendRGBbyAlpha(fogged, next.getBlend(zFar, bgCol));
 		}
 	}
 
